@@ -1,0 +1,4 @@
+using Verse;
+namespace ValtaVex
+{
+}

@@ -1,0 +1,22 @@
+using System.Linq;
+using Verse;
+using RimWorld;
+using UnityEngine;
+
+namespace ValtaVex
+{
+	public class PlaceWorker_WaterPipe : PlaceWorker
+	{
+		public override AcceptanceReport AllowsPlacing(BuildableDef checkingDef, IntVec3 loc, Rot4 rot, Map map, Thing thingToIgnore = null, Thing thing = null)
+		{
+			var building = loc.GetFirstBuilding(map);
+            if (building != null)
+            {
+                // Rejects the cell if the building already there carries a water pipe, so two
+                // water pipes can't share a cell.
+                if (building.GetComps<CompPipe>().Any(p => p.mode == PipeType.Water)) return false;
+            }
+			return true;
+		}
+	}
+}
