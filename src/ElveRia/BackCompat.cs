@@ -1,6 +1,7 @@
 using RimWorld;
 using System;
 using System.Xml;
+using RenlaLix;
 using Verse;
 
 namespace ElveRia

@@ -38,6 +38,7 @@ namespace ElveRia
             BackCompatibility.conversionChain.Add(new BackCompat());
 
             ElveRiaMod.harmony = new Harmony("Zendaza.ElveRia");
+            ElveRiaMod.harmony.PatchAll();
 
             BadHygiene = ElveRiaMod.ModActive("Zendaza.RenlaLix");
 

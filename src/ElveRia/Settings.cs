@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using RenlaLix;
 using Verse;
 
 namespace ElveRia

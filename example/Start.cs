@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+using HarmonyLib;
+using RimWorld;
+using Verse;
+
+namespace Example
+{
+    // Does what the game's executable does for this content pack: mods, defs, DefOfs, static constructors, a new game.
+    public static class Start
+    {
+        public static ModContentPack Content;
+        public static List<Mod> Mods = new List<Mod>();
+        public static List<Def> Defs = new List<Def>();
+        public static List<Type> StaticConstructors = new List<Type>();
+        static bool booted;
+
+        public static string FindRoot()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                if (File.Exists(Path.Combine(dir.FullName, "About", "About.xml"))) return dir.FullName;
+            throw new DirectoryNotFoundException("About/About.xml not found above " + AppContext.BaseDirectory);
+        }
+
+        public static void Boot()
+        {
+            if (booted) return;
+            booted = true;
+            System.Reflection.Assembly program = typeof(ElveRia.ElveRiaMod).Assembly;
+            string root = FindRoot();
+            XElement about = XElement.Load(Path.Combine(root, "About", "About.xml"));
+            Content = new ModContentPack(root, about.Element("packageId").Value, about.Element("name").Value);
+            ModsConfig.activeModsHashSet.Add(Content.PackageId.ToLower());
+            foreach (Type t in GenTypes.AllSubclassesNonAbstract(typeof(Mod)).Where(t => t.Assembly == program))
+            {
+                var mod = (Mod)Activator.CreateInstance(t, Content);
+                Mods.Add(mod);
+                LoadedModManager.runningModClasses.Add(mod);
+            }
+            Defs = DefLoader.LoadFolder(Path.Combine(root, "Defs"), Content);
+            DefOfHelper.RebindAllDefOfs(false);
+            foreach (Def def in Defs) def.ResolveReferences();
+            foreach (Type t in GenTypes.AllTypesWithAttribute<StaticConstructorOnStartup>())
+            {
+                RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                StaticConstructors.Add(t);
+            }
+        }
+
+        public static Map NewGame(int size = 40, int colonists = 3)
+        {
+            Boot();
+            Current.Game = new Game();
+            Current.ProgramState = ProgramState.MapInitializing;
+            foreach (FactionDef fd in DefDatabase<FactionDef>.AllDefs)
+                Find.FactionManager.Add(new Faction { def = fd, loadID = Find.FactionManager.allFactions.Count, Name = fd.label });
+            var map = new Map(Find.UniqueIDsManager.GetNextMapID(), new IntVec3(size, 1, size));
+            Current.Game.AddMap(map);
+            map.FillComponents();
+            PawnKindDef kind = DefDatabase<PawnKindDef>.GetNamed("Colonist");
+            for (int i = 0; i < colonists; i++)
+                GenSpawn.Spawn(PawnGenerator.GeneratePawn(kind, Faction.OfPlayer), map.Center + new IntVec3(i, 0, 0), map);
+            foreach (MapComponent c in map.components) c.FinalizeInit();
+            Current.ProgramState = ProgramState.Playing;
+            return map;
+        }
+
+        public static void Tick(int ticks)
+        {
+            for (int i = 0; i < ticks; i++) Find.TickManager.DoSingleTick();
+        }
+
+        public static void Main(string[] args)
+        {
+            int ticks = args.Length > 0 ? int.Parse(args[0]) : 2500;
+            Boot();
+            Console.WriteLine("Content pack: " + Content.PackageId + " (" + Content.Name + ") at " + Content.RootDir);
+            Console.WriteLine("Mods: " + string.Join(", ", Mods.Select(m => m.GetType().FullName)));
+            Console.WriteLine("Defs: " + Defs.Count + " (" + string.Join(", ", Defs.GroupBy(d => d.GetType().Name).OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())) + ")");
+            Console.WriteLine("Static constructors run: " + StaticConstructors.Count);
+            var patched = Harmony.GetAllPatchedMethods().ToList();
+            Console.WriteLine("Patched methods: " + patched.Count);
+            foreach (var m in patched) Console.WriteLine("  " + m.DeclaringType.FullName + "." + m.Name);
+            Console.WriteLine("Back-compat converters: " + string.Join(", ", BackCompatibility.conversionChain.Select(c => c.GetType().FullName)));
+            Map map = NewGame();
+            Console.WriteLine("New game: map " + map.uniqueID + " " + map.Size.x + "x" + map.Size.z + ", " + map.components.Count + " map components, " + map.mapPawns.FreeColonistsSpawnedCount + " colonists");
+            Tick(ticks);
+            Console.WriteLine("Ticked " + Find.TickManager.TicksGame + " ticks");
+            foreach (Pawn p in map.mapPawns.AllPawns)
+                Console.WriteLine("  " + p.LabelCap + " at " + p.Position + ": " + string.Join(", ", p.needs.AllNeeds.Select(n => n.def.defName + " " + n.CurLevelPercentage.ToStringPercent())));
+            if (Log.errors.Count > 0)
+            {
+                Console.WriteLine("Errors logged: " + Log.errors.Count);
+                foreach (string e in Log.errors.Take(20)) Console.WriteLine("  " + e);
+            }
+        }
+    }
+}

@@ -1,0 +1,82 @@
+// Stand-in for the game host (UnityEngine): only what this program calls.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        public string name;
+        public static implicit operator bool(Object o) => o != null;
+    }
+
+    public class Texture : Object { public int width = 64, height = 64; public FilterMode filterMode; public float mipMapBias; }
+    public class Texture2D : Texture
+    {
+        public static Texture2D whiteTexture = new Texture2D();
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public class Shader : Object { }
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Texture mainTexture;
+        public Shader shader;
+        public Material() { }
+        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; shader = source.shader; name = source.name; }
+    }
+    public class Mesh : Object
+    {
+        public Vector3[] vertices;
+        public int[] triangles;
+    }
+    public class TextAsset : Object { public string text; }
+    public class AudioClip : Object { }
+
+    public class AssetBundle : Object
+    {
+        public static AssetBundle LoadFromFile(string path) => null;
+        public string[] GetAllAssetNames() => new string[0];
+        public T LoadAsset<T>(string name) where T : Object => null;
+    }
+
+    public static class Graphics
+    {
+        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
+        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
+    }
+
+    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, LinuxPlayer }
+
+    public static class Application
+    {
+        public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+        public static List<string> openedURLs = new List<string>();
+        public static void OpenURL(string url) => openedURLs.Add(url);
+    }
+
+    public static class Time
+    {
+        public static float realtimeSinceStartup => (float)(DateTime.Now - start).TotalSeconds;
+        static readonly DateTime start = DateTime.Now;
+        public static float deltaTime = 1f / 60f;
+    }
+
+    public enum EventType { MouseDown, MouseUp, Repaint, Layout, KeyDown, Used }
+
+    public class Event
+    {
+        public static Event current = new Event { type = EventType.Repaint };
+        public EventType type;
+        public Vector2 mousePosition;
+        public int button;
+        public void Use() => type = EventType.Used;
+    }
+
+    public static class GUI
+    {
+        public static Color color = Color.white;
+    }
+}
