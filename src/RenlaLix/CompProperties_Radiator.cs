@@ -2,7 +2,6 @@ using UnityEngine;
 using Verse;
 using DubCore;
 using RenlaLix;
-using RenlaLix.Properties;
 
 
 namespace RenlaLix

@@ -1,7 +1,6 @@
 using Verse;
 using UnityEngine;
 using RimWorld;
-using MultiplayerAPI;
 
 namespace ValtaVex
 {

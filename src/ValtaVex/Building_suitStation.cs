@@ -6,8 +6,6 @@ using UnityEngine;
 using Verse;
 using Verse.Sound;
 using RimWorld;
-using DubsMintMenus;
-using MultiplayerAPI;
 
 using Verse.AI;
 

@@ -6,10 +6,8 @@ using Verse.AI.Group;
 using Verse.AI;
 using Verse.Sound;
 using RimWorld;
-using UnityStandardAssets.ImageEffects;
 using Verse.Noise;
 using RimWorld.Planet;
-using static ValtaVex.MachinePump;
 
 namespace ValtaVex
 {

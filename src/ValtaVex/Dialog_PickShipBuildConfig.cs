@@ -8,7 +8,6 @@ using Verse.AI;
 using Verse.Sound;
 using RimWorld.Planet;
 using Verse.Noise;
-using static ValtaVex.MachinePump;
 
 namespace ValtaVex
 {

@@ -1,5 +1,3 @@
-using ValtaVex.Fleet;
-using ValtaVex.Utils;
 using UnityEngine;
 using Verse;
 using Verse.Sound;

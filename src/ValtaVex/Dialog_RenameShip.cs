@@ -1,5 +1,4 @@
 using System.Linq;
-using ValtaVex.Fleet;
 using RimWorld;
 using Verse;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using Verse;
 using System.Collections.Generic;
-using ValtaVex.Fleet;
 using RimWorld;
 using UnityEngine;
 using UnityEngine.Rendering;

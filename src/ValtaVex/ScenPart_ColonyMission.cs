@@ -1,4 +1,3 @@
-using Dubs_Mars.TurbineFleet;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using HarmonyLib;
-using MultiplayerAPI;
 using RimWorld;
 using RimWorld.Planet;
 using UnityEngine;

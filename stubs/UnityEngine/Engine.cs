@@ -4,22 +4,22 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Object
+    public partial class Object
     {
         public string name;
         public static implicit operator bool(Object o) => o != null;
     }
 
-    public class Texture : Object { public int width = 64, height = 64; public FilterMode filterMode; public float mipMapBias; }
-    public class Texture2D : Texture
+    public partial class Texture : Object { public int width = 64, height = 64; public FilterMode filterMode; public float mipMapBias; }
+    public partial class Texture2D : Texture
     {
         public static Texture2D whiteTexture = new Texture2D();
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public class Shader : Object { }
-    public class Material : Object
+    public partial class Shader : Object { }
+    public partial class Material : Object
     {
         public Color color = Color.white;
         public Texture mainTexture;
@@ -27,22 +27,22 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { color = source.color; mainTexture = source.mainTexture; shader = source.shader; name = source.name; }
     }
-    public class Mesh : Object
+    public partial class Mesh : Object
     {
         public Vector3[] vertices;
         public int[] triangles;
     }
-    public class TextAsset : Object { public string text; }
-    public class AudioClip : Object { }
+    public partial class TextAsset : Object { public string text; }
+    public partial class AudioClip : Object { }
 
-    public class AssetBundle : Object
+    public partial class AssetBundle : Object
     {
         public static AssetBundle LoadFromFile(string path) => null;
         public string[] GetAllAssetNames() => new string[0];
         public T LoadAsset<T>(string name) where T : Object => null;
     }
 
-    public static class Graphics
+    public static partial class Graphics
     {
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
         public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
@@ -50,14 +50,14 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXPlayer, WindowsPlayer, LinuxPlayer }
 
-    public static class Application
+    public static partial class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static List<string> openedURLs = new List<string>();
         public static void OpenURL(string url) => openedURLs.Add(url);
     }
 
-    public static class Time
+    public static partial class Time
     {
         public static float realtimeSinceStartup => (float)(DateTime.Now - start).TotalSeconds;
         static readonly DateTime start = DateTime.Now;
@@ -66,7 +66,7 @@ namespace UnityEngine
 
     public enum EventType { MouseDown, MouseUp, Repaint, Layout, KeyDown, Used }
 
-    public class Event
+    public partial class Event
     {
         public static Event current = new Event { type = EventType.Repaint };
         public EventType type;
@@ -75,7 +75,7 @@ namespace UnityEngine
         public void Use() => type = EventType.Used;
     }
 
-    public static class GUI
+    public static partial class GUI
     {
         public static Color color = Color.white;
     }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Verse
 {
-    public static class Log
+    public static partial class Log
     {
         public static List<string> messages = new List<string>();
         public static List<string> errors = new List<string>();
@@ -18,7 +18,7 @@ namespace Verse
         public static void WarningOnce(string text, int key) => Warning(text);
     }
 
-    public struct TaggedString
+    public partial struct TaggedString
     {
         string str;
         public TaggedString(string s) { str = s; }
@@ -34,7 +34,7 @@ namespace Verse
         public override string ToString() => str;
     }
 
-    public struct NamedArgument
+    public partial struct NamedArgument
     {
         public object arg;
         public string label;
@@ -48,7 +48,7 @@ namespace Verse
         public override string ToString() => arg?.ToString() ?? "";
     }
 
-    public static class Translator
+    public static partial class Translator
     {
         public static TaggedString Translate(this string key) => new TaggedString(key);
         public static TaggedString Translate(this string key, params NamedArgument[] args) =>
@@ -56,7 +56,7 @@ namespace Verse
         public static bool CanTranslate(this string key) => true;
     }
 
-    public static class GenText
+    public static partial class GenText
     {
         public static string CapitalizeFirst(this string s) => string.IsNullOrEmpty(s) ? s : char.ToUpper(s[0]) + s.Substring(1);
         public static bool NullOrEmpty(this string s) => string.IsNullOrEmpty(s);
@@ -64,7 +64,7 @@ namespace Verse
         public static string ToStringPercent(this float f, string format) => (f * 100f).ToString(format) + "%";
     }
 
-    public static class GenCollection
+    public static partial class GenCollection
     {
         public static bool NullOrEmpty<T>(this IEnumerable<T> list) => list == null || !list.Any();
         public static T RandomElement<T>(this IEnumerable<T> source) { var l = source.ToList(); return l.Count == 0 ? default : l[Rand.Range(0, l.Count)]; }
@@ -72,7 +72,7 @@ namespace Verse
         public static IEnumerable<T> Concat<T>(this IEnumerable<T> source, T item) => Enumerable.Concat(source, new[] { item });
     }
 
-    public static class Rand
+    public static partial class Rand
     {
         public static System.Random random = new System.Random(42);
         public static float Value => (float)random.NextDouble();
@@ -83,12 +83,12 @@ namespace Verse
         public static int Int => random.Next();
     }
 
-    public static class GenFilePaths
+    public static partial class GenFilePaths
     {
         public static string ConfigFolderPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "host-config");
     }
 
-    public class ModContentPack
+    public partial class ModContentPack
     {
         public string RootDir;
         public string PackageId;
@@ -98,20 +98,20 @@ namespace Verse
         public string PackageIdPlayerFacing => PackageId;
     }
 
-    public static class ModsConfig
+    public static partial class ModsConfig
     {
         public static HashSet<string> activeModsHashSet = new HashSet<string>();
         public static bool IsActive(string id) => activeModsHashSet.Contains(id.ToLower());
     }
 
-    public abstract class ModSettings : IExposable
+    public abstract partial class ModSettings : IExposable
     {
         public Mod Mod;
         public virtual void ExposeData() { }
         public void Write() => LoadedModManager.WriteModSettings(Mod.Content.PackageId, Mod.GetType().Name, this);
     }
 
-    public abstract class Mod
+    public abstract partial class Mod
     {
         public ModSettings modSettings;
         public ModContentPack intContent;
@@ -131,7 +131,7 @@ namespace Verse
         public virtual string SettingsCategory() => "";
     }
 
-    public static class LoadedModManager
+    public static partial class LoadedModManager
     {
         public static List<Mod> runningModClasses = new List<Mod>();
         public static IEnumerable<Mod> ModHandles => runningModClasses;

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Verse
 {
-    public class Def
+    public partial class Def
     {
         public string defName = "UnnamedDef";
         public string label;
@@ -23,9 +23,9 @@ namespace Verse
         public override string ToString() => defName;
     }
 
-    public class DefModExtension { }
+    public partial class DefModExtension { }
 
-    public static class DefDatabase<T> where T : Def
+    public static partial class DefDatabase<T> where T : Def
     {
         public static List<T> defsList = new List<T>();
         public static Dictionary<string, T> defsByName = new Dictionary<string, T>();
@@ -50,7 +50,7 @@ namespace Verse
         public static T GetRandom() => defsList.RandomElement();
     }
 
-    public static class GenDefDatabase
+    public static partial class GenDefDatabase
     {
         public static IEnumerable<Type> AllDefTypesWithDatabases() => GenTypes.AllSubclasses(typeof(Def)).Prepend(typeof(Def));
         public static void AddDef(Def def)
@@ -64,9 +64,9 @@ namespace Verse
             (IEnumerable<Def>)typeof(DefDatabase<>).MakeGenericType(defType).GetProperty("AllDefs").GetValue(null);
     }
 
-    public class StaticConstructorOnStartup : Attribute { }
+    public partial class StaticConstructorOnStartup : Attribute { }
 
-    public static class GenTypes
+    public static partial class GenTypes
     {
         public static IEnumerable<System.Reflection.Assembly> AllActiveAssemblies =>
             AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && (a.GetName().Name == "Stubs" || a.GetName().Name == "Program"));
@@ -84,9 +84,9 @@ namespace RimWorld
 {
     using Verse;
 
-    public class DefOf : Attribute { }
+    public partial class DefOf : Attribute { }
 
-    public static class DefOfHelper
+    public static partial class DefOfHelper
     {
         static bool bound;
         public static void RebindAllDefOfs(bool earlyTryMode)

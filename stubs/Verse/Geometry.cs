@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Verse
 {
-    public struct IntVec2
+    public partial struct IntVec2
     {
         public int x, z;
         public IntVec2(int x, int z) { this.x = x; this.z = z; }
@@ -18,7 +18,7 @@ namespace Verse
         public override int GetHashCode() => HashCode.Combine(x, z);
     }
 
-    public struct IntVec3 : IEquatable<IntVec3>
+    public partial struct IntVec3 : IEquatable<IntVec3>
     {
         public int x, y, z;
         public IntVec3(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
@@ -62,7 +62,7 @@ namespace Verse
         public override string ToString() => "(" + x + ", " + y + ", " + z + ")";
     }
 
-    public struct Rot4 : IEquatable<Rot4>
+    public partial struct Rot4 : IEquatable<Rot4>
     {
         byte rotInt;
         public Rot4(int rot) { rotInt = (byte)(((rot % 4) + 4) % 4); }
@@ -90,7 +90,7 @@ namespace Verse
 
     public enum RotationDirection { None, Clockwise, Counterclockwise, Opposite }
 
-    public struct CellRect : IEquatable<CellRect>
+    public partial struct CellRect : IEquatable<CellRect>
     {
         public int minX, maxX, minZ, maxZ;
         public CellRect(int minX, int minZ, int width, int height) { this.minX = minX; this.minZ = minZ; maxX = minX + width - 1; maxZ = minZ + height - 1; }
@@ -120,7 +120,7 @@ namespace Verse
         public override int GetHashCode() => HashCode.Combine(minX, maxX, minZ, maxZ);
     }
 
-    public class CellIndices
+    public partial class CellIndices
     {
         public int mapSizeX, mapSizeZ;
         public CellIndices(Map map) { mapSizeX = map.Size.x; mapSizeZ = map.Size.z; }
@@ -130,7 +130,7 @@ namespace Verse
         public IntVec3 IndexToCell(int i) => new IntVec3(i % mapSizeX, 0, i / mapSizeX);
     }
 
-    public static class GenAdj
+    public static partial class GenAdj
     {
         public static readonly IntVec3[] CardinalDirections = { IntVec3.North, IntVec3.East, IntVec3.South, IntVec3.West };
         public static readonly IntVec3[] AdjacentCells = { IntVec3.North, IntVec3.East, IntVec3.South, IntVec3.West, new IntVec3(1, 0, 1), new IntVec3(1, 0, -1), new IntVec3(-1, 0, -1), new IntVec3(-1, 0, 1) };

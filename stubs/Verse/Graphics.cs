@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Verse
 {
-    public class GraphicData
+    public partial class GraphicData
     {
         public string texPath;
         public Type graphicClass = typeof(Graphic_Single);
@@ -15,7 +15,7 @@ namespace Verse
         public Graphic Graphic => cachedGraphic ??= GraphicDatabase.Get(graphicClass, texPath, ShaderDatabase.Cutout, drawSize, color, Color.white);
     }
 
-    public class Graphic
+    public partial class Graphic
     {
         public string path;
         public Vector2 drawSize = Vector2.one;
@@ -28,9 +28,9 @@ namespace Verse
         public virtual Graphic GetColoredVersion(Shader newShader, Color newColor, Color newColorTwo) => this;
     }
 
-    public class Graphic_Single : Graphic { }
+    public partial class Graphic_Single : Graphic { }
 
-    public static class GraphicDatabase
+    public static partial class GraphicDatabase
     {
         public static Graphic Get<T>(string path) where T : Graphic, new() => Get(typeof(T), path, ShaderDatabase.Cutout, Vector2.one, Color.white, Color.white);
         public static Graphic Get<T>(string path, Shader shader) where T : Graphic, new() => Get(typeof(T), path, shader, Vector2.one, Color.white, Color.white);
@@ -43,12 +43,12 @@ namespace Verse
         }
     }
 
-    public static class ShaderDatabase
+    public static partial class ShaderDatabase
     {
         public static Shader Cutout = new Shader(), Transparent = new Shader(), MetaOverlay = new Shader(), CutoutComplex = new Shader(), TransparentPostLight = new Shader(), MoteGlow = new Shader();
     }
 
-    public static class BaseContent
+    public static partial class BaseContent
     {
         public static readonly Texture2D BadTex = new Texture2D(), WhiteTex = new Texture2D(), ClearTex = new Texture2D();
         public static readonly Material BadMat = new Material(), ClearMat = new Material();
@@ -56,7 +56,7 @@ namespace Verse
         public const string PlaceholderImagePath = "PlaceholderImage";
     }
 
-    public static class ContentFinder<T> where T : class
+    public static partial class ContentFinder<T> where T : class
     {
         public static T Get(string itemPath, bool reportFailure = true)
         {
@@ -67,7 +67,7 @@ namespace Verse
         public static IEnumerable<T> GetAllInFolder(string folderPath) { yield break; }
     }
 
-    public class ModContentHolder<T> where T : class
+    public partial class ModContentHolder<T> where T : class
     {
         public ModContentPack mod;
         public Dictionary<string, T> contentList = new Dictionary<string, T>();
@@ -79,7 +79,7 @@ namespace Verse
         }
     }
 
-    public static class MaterialPool
+    public static partial class MaterialPool
     {
         public static Material MatFrom(string texPath) => new Material { name = texPath, mainTexture = ContentFinder<Texture2D>.Get(texPath) };
         public static Material MatFrom(string texPath, Shader shader) => new Material { name = texPath, shader = shader, mainTexture = ContentFinder<Texture2D>.Get(texPath) };
@@ -87,45 +87,45 @@ namespace Verse
         public static Material MatFrom(Texture2D tex) => new Material { mainTexture = tex };
     }
 
-    public static class FadedMaterialPool
+    public static partial class FadedMaterialPool
     {
         public static Material FadedVersionOf(Material sourceMat, float alpha) => new Material(sourceMat) { color = sourceMat.color * alpha };
     }
 
-    public static class SolidColorMaterials
+    public static partial class SolidColorMaterials
     {
         public static Material SimpleSolidColorMaterial(Color col, bool renderQueue = false) => new Material { color = col };
     }
 
-    public static class MeshPool
+    public static partial class MeshPool
     {
         public static readonly Mesh plane10 = new Mesh(), plane05 = new Mesh(), plane20 = new Mesh();
         public static Mesh GridPlane(Vector2 size) => new Mesh();
     }
 
-    public static class UnityData
+    public static partial class UnityData
     {
         public static bool IsInMainThread => true;
     }
 
-    public static class VersionControl
+    public static partial class VersionControl
     {
         public static string CurrentVersionStringWithoutBuild => "1.4";
     }
 
-    public static class TexButton
+    public static partial class TexButton
     {
         public static readonly Texture2D Info = new Texture2D();
     }
 
-    public abstract class PlaceWorker
+    public abstract partial class PlaceWorker
     {
         public virtual AcceptanceReport AllowsPlacing(BuildableDef checkingDef, IntVec3 loc, Rot4 rot, Map map, Thing thingToIgnore = null, Thing thing = null) => AcceptanceReport.WasAccepted;
         public virtual void DrawGhost(ThingDef def, IntVec3 center, Rot4 rot, Color ghostCol, Thing thing = null) { }
         public virtual bool ForceAllowPlaceOver(BuildableDef other) => false;
     }
 
-    public struct AcceptanceReport
+    public partial struct AcceptanceReport
     {
         public string reasonText;
         public bool acceptedInt;

@@ -6,7 +6,7 @@ using RimWorld;
 
 namespace Verse
 {
-    public abstract class MapComponent : IExposable
+    public abstract partial class MapComponent : IExposable
     {
         public Map map;
         public MapComponent(Map map) { this.map = map; }
@@ -19,7 +19,7 @@ namespace Verse
         public virtual void ExposeData() { }
     }
 
-    public class Map : IExposable
+    public partial class Map : IExposable
     {
         public int uniqueID;
         public IntVec3 Size;
@@ -85,7 +85,7 @@ namespace Verse
         }
     }
 
-    public class MapPawns
+    public partial class MapPawns
     {
         public Map map;
         public List<Pawn> pawnsSpawned = new List<Pawn>();
@@ -101,7 +101,7 @@ namespace Verse
     [Flags]
     public enum MapMeshFlag { None = 0, Things = 1, FogOfWar = 2, Buildings = 4, GroundGlow = 8, Terrain = 16, Roofs = 32, Snow = 64, Zone = 128, PowerGrid = 256, BuildingsDamage = 512, Gas = 1024 }
 
-    public class MapDrawer
+    public partial class MapDrawer
     {
         public Map map;
         public List<MapMeshFlag> changes = new List<MapMeshFlag>();
@@ -110,19 +110,19 @@ namespace Verse
         public void MapMeshDirty(IntVec3 loc, MapMeshFlag dirtyFlags) => changes.Add(dirtyFlags);
     }
 
-    public class SectionLayer
+    public partial class SectionLayer
     {
         public Map Map;
     }
 
-    public class UniqueIDsManager
+    public partial class UniqueIDsManager
     {
         public int nextThingID, nextMapID;
         public int GetNextThingID() => nextThingID++;
         public int GetNextMapID() => nextMapID++;
     }
 
-    public class TickManager
+    public partial class TickManager
     {
         public int ticksGameInt;
         public int TicksGame => ticksGameInt;
@@ -151,7 +151,7 @@ namespace Verse
 
     public enum ProgramState { Entry, MapInitializing, Playing }
 
-    public class Game
+    public partial class Game
     {
         public List<Map> maps = new List<Map>();
         public TickManager tickManager = new TickManager();
@@ -163,13 +163,13 @@ namespace Verse
         public void AddMap(Map map) => maps.Add(map);
     }
 
-    public static class Current
+    public static partial class Current
     {
         public static ProgramState ProgramState = ProgramState.Entry;
         public static Game Game;
     }
 
-    public static class Find
+    public static partial class Find
     {
         public static TickManager TickManager => Current.Game.tickManager;
         public static List<Map> Maps => Current.Game?.maps ?? new List<Map>();

@@ -6,13 +6,13 @@ using UnityEngine;
 
 namespace Verse
 {
-    public class PawnKindDef : Def
+    public partial class PawnKindDef : Def
     {
         public ThingDef race;
         public FactionDef defaultFactionType;
     }
 
-    public class Pawn : ThingWithComps
+    public partial class Pawn : ThingWithComps
     {
         public PawnKindDef kindDef;
         public Name nameInt;
@@ -30,29 +30,29 @@ namespace Verse
         }
     }
 
-    public abstract class Name { public abstract string ToStringShort { get; } }
-    public class NameSingle : Name
+    public abstract partial class Name { public abstract string ToStringShort { get; } }
+    public partial class NameSingle : Name
     {
         public string nameInt;
         public NameSingle(string name) { nameInt = name; }
         public override string ToStringShort => nameInt;
     }
 
-    public class Pawn_DrawTracker
+    public partial class Pawn_DrawTracker
     {
         public Pawn pawn;
         public PawnRenderer renderer;
         public Pawn_DrawTracker(Pawn pawn) { this.pawn = pawn; renderer = new PawnRenderer(pawn); }
     }
 
-    public class PawnRenderer
+    public partial class PawnRenderer
     {
         public Pawn pawn;
         public PawnRenderer(Pawn pawn) { this.pawn = pawn; }
         public void RenderPawnAt(Vector3 drawLoc, Rot4? rotOverride = null, bool neverAimWeapon = false) { }
     }
 
-    public static class PawnGenerator
+    public static partial class PawnGenerator
     {
         public static Pawn GeneratePawn(PawnKindDef kindDef, Faction faction = null)
         {
@@ -71,12 +71,12 @@ namespace RimWorld
 {
     using Verse;
 
-    public class FactionDef : Def
+    public partial class FactionDef : Def
     {
         public bool isPlayer;
     }
 
-    public class Faction : ILoadReferenceable
+    public partial class Faction : ILoadReferenceable
     {
         public FactionDef def;
         public int loadID;
@@ -87,7 +87,7 @@ namespace RimWorld
         public string GetUniqueLoadID() => "Faction_" + loadID;
     }
 
-    public class FactionManager
+    public partial class FactionManager
     {
         public List<Faction> allFactions = new List<Faction>();
         public Faction ofPlayer;
@@ -96,7 +96,7 @@ namespace RimWorld
         public void Add(Faction f) { allFactions.Add(f); if (f.IsPlayer) ofPlayer = f; }
     }
 
-    public class NeedDef : Def
+    public partial class NeedDef : Def
     {
         public Type needClass;
         public float baseLevel = 0.5f;
@@ -104,7 +104,7 @@ namespace RimWorld
         public bool colonistsOnly, onlyIfCausedByHediff;
     }
 
-    public abstract class Need : IExposable
+    public abstract partial class Need : IExposable
     {
         public NeedDef def;
         public Pawn pawn;
@@ -123,7 +123,7 @@ namespace RimWorld
         }
     }
 
-    public class Pawn_NeedsTracker
+    public partial class Pawn_NeedsTracker
     {
         public Pawn pawn;
         public List<Need> needs = new List<Need>();

@@ -13,7 +13,7 @@ namespace Verse
     public enum LoadSaveMode { Inactive, Saving, LoadingVars, ResolvingCrossRefs, PostLoadInit }
     public enum LookMode { Undefined, Value, Deep, Reference, Def, LocalTargetInfo, TargetInfo, GlobalTargetInfo, BodyPart }
 
-    public static class Scribe
+    public static partial class Scribe
     {
         public static LoadSaveMode mode = LoadSaveMode.Inactive;
         public static ScribeSaver saver = new ScribeSaver();
@@ -34,7 +34,7 @@ namespace Verse
         }
     }
 
-    public class ScribeSaver
+    public partial class ScribeSaver
     {
         public XElement curParent;
         string file;
@@ -58,7 +58,7 @@ namespace Verse
         }
     }
 
-    public class ScribeLoader
+    public partial class ScribeLoader
     {
         public XElement curParent;
         public List<(IExposable, XElement)> loaded = new List<(IExposable, XElement)>();
@@ -82,7 +82,7 @@ namespace Verse
         }
     }
 
-    public static class ScribeExtractor
+    public static partial class ScribeExtractor
     {
         public static object ValueFromText(Type t, string text)
         {
@@ -118,7 +118,7 @@ namespace Verse
         public static XmlNode ToXmlNode(XElement e) { var doc = new XmlDocument(); doc.LoadXml(e.ToString()); return doc.DocumentElement; }
     }
 
-    public static class Scribe_Values
+    public static partial class Scribe_Values
     {
         public static void Look<T>(ref T value, string label, T defaultValue = default, bool forceSave = false)
         {
@@ -135,12 +135,12 @@ namespace Verse
         }
     }
 
-    public static class Scribe_Defs
+    public static partial class Scribe_Defs
     {
         public static void Look<T>(ref T value, string label) where T : Def => Scribe_Values.Look(ref value, label);
     }
 
-    public static class Scribe_Deep
+    public static partial class Scribe_Deep
     {
         public static void Look<T>(ref T target, string label, params object[] ctorArgs) => Look(ref target, false, label, ctorArgs);
         public static void Look<T>(ref T target, bool saveDestroyedThings, string label, params object[] ctorArgs)
@@ -173,7 +173,7 @@ namespace Verse
         }
     }
 
-    public static class Scribe_References
+    public static partial class Scribe_References
     {
         public static void Look<T>(ref T refee, string label, bool saveDestroyedThings = false) where T : ILoadReferenceable
         {
@@ -189,7 +189,7 @@ namespace Verse
         }
     }
 
-    public static class Scribe_Collections
+    public static partial class Scribe_Collections
     {
         public static void Look<T>(ref List<T> list, string label, LookMode lookMode = LookMode.Undefined, params object[] ctorArgs)
         {
@@ -260,7 +260,7 @@ namespace Verse
         }
     }
 
-    public abstract class BackCompatibilityConverter
+    public abstract partial class BackCompatibilityConverter
     {
         public abstract bool AppliesToVersion(int majorVer, int minorVer);
         public abstract string BackCompatibleDefName(Type defType, string defName, bool forDefInjections = false, XmlNode node = null);
@@ -268,7 +268,7 @@ namespace Verse
         public abstract void PostExposeData(object obj);
     }
 
-    public static class BackCompatibility
+    public static partial class BackCompatibility
     {
         public static List<BackCompatibilityConverter> conversionChain = new List<BackCompatibilityConverter>();
         public static int majorVersion = 1, minorVersion = 4;

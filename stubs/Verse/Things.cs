@@ -13,7 +13,7 @@ namespace Verse
     public enum DrawerType { None, RealtimeOnly, MapMeshOnly, MapMeshAndRealTime }
     public enum Traversability { Standable, PassThroughOnly, Impassable }
 
-    public class BuildableDef : Def
+    public partial class BuildableDef : Def
     {
         public List<Type> placeWorkers;
         public GraphicData graphicData;
@@ -28,7 +28,7 @@ namespace Verse
         public Graphic graphic => graphicData?.Graphic ?? BaseContent.BadGraphic;
     }
 
-    public class ThingDef : BuildableDef
+    public partial class ThingDef : BuildableDef
     {
         public Type thingClass = typeof(Thing);
         public ThingCategory category;
@@ -59,31 +59,31 @@ namespace Verse
         }
     }
 
-    public class BuildingProperties
+    public partial class BuildingProperties
     {
         public bool isEdifice = true;
         public bool canPlaceOverWall;
         public virtual void ResolveReferences(ThingDef parent) { }
     }
 
-    public class RaceProperties
+    public partial class RaceProperties
     {
         public bool Humanlike = true;
         public bool Animal => !Humanlike;
         public BodyDef body;
     }
 
-    public class BodyDef : Def { }
+    public partial class BodyDef : Def { }
 
-    public class ThingDefCountClass
+    public partial class ThingDefCountClass
     {
         public ThingDef thingDef;
         public int count;
     }
 
-    public class StatModifier { }
+    public partial class StatModifier { }
 
-    public class CompProperties
+    public partial class CompProperties
     {
         public Type compClass = typeof(ThingComp);
         public CompProperties() { }
@@ -91,7 +91,7 @@ namespace Verse
         public virtual void ResolveReferences(ThingDef parentDef) { }
     }
 
-    public class Thing : IExposable, ILoadReferenceable
+    public partial class Thing : IExposable, ILoadReferenceable
     {
         public ThingDef def;
         public int thingIDNumber = -1;
@@ -160,12 +160,12 @@ namespace Verse
         public override string ToString() => ThingID;
     }
 
-    public static class GenTicks
+    public static partial class GenTicks
     {
         public static int HashOffset(this int i) => Math.Abs(i * 7919) % 100000;
     }
 
-    public class ThingWithComps : Thing
+    public partial class ThingWithComps : Thing
     {
         public List<ThingComp> comps;
         public List<ThingComp> AllComps => comps ?? (comps = new List<ThingComp>());
@@ -225,7 +225,7 @@ namespace Verse
         }
     }
 
-    public class ThingComp
+    public partial class ThingComp
     {
         public ThingWithComps parent;
         public CompProperties props;
@@ -246,7 +246,7 @@ namespace Verse
         public virtual void PostPrintOnto(SectionLayer layer) { }
     }
 
-    public class Building : ThingWithComps
+    public partial class Building : ThingWithComps
     {
         public override void SpawnSetup(Map map, bool respawningAfterLoad)
         {
@@ -254,10 +254,10 @@ namespace Verse
         }
     }
 
-    public class Frame : Building { }
-    public class Blueprint : ThingWithComps { }
+    public partial class Frame : Building { }
+    public partial class Blueprint : ThingWithComps { }
 
-    public static class ThingMaker
+    public static partial class ThingMaker
     {
         public static Thing MakeThing(ThingDef def, ThingDef stuff = null)
         {
@@ -270,7 +270,7 @@ namespace Verse
         }
     }
 
-    public static class GenSpawn
+    public static partial class GenSpawn
     {
         public static Thing Spawn(ThingDef def, IntVec3 loc, Map map, WipeMode wipeMode = WipeMode.Vanish) => Spawn(ThingMaker.MakeThing(def), loc, map, wipeMode);
         public static Thing Spawn(Thing newThing, IntVec3 loc, Map map, WipeMode wipeMode = WipeMode.Vanish) => Spawn(newThing, loc, map, newThing.Rotation, wipeMode);
@@ -292,15 +292,15 @@ namespace Verse
         void GetChildHolders(List<IThingHolder> outChildren);
     }
 
-    public class ThingOwner : List<Thing> { }
+    public partial class ThingOwner : List<Thing> { }
 }
 
 namespace Verse
 {
-    public class TerrainAffordanceDef : Def { }
+    public partial class TerrainAffordanceDef : Def { }
 }
 
 namespace RimWorld
 {
-    public class DesignationCategoryDef : Verse.Def { }
+    public partial class DesignationCategoryDef : Verse.Def { }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Verse
 {
-    public static class GenUI
+    public static partial class GenUI
     {
         public static Rect ContractedBy(this Rect r, float m) => new Rect(r.x + m, r.y + m, r.width - 2 * m, r.height - 2 * m);
         public static Rect ExpandedBy(this Rect r, float m) => r.ContractedBy(-m);
@@ -24,7 +24,7 @@ namespace Verse
 
     public enum GameFont { Tiny, Small, Medium }
 
-    public static class Text
+    public static partial class Text
     {
         public static GameFont Font = GameFont.Small;
         public static TextAnchor Anchor = TextAnchor.UpperLeft;
@@ -34,13 +34,13 @@ namespace Verse
         public static float CalcHeight(string text, float width) => LineHeight;
     }
 
-    public static class TooltipHandler
+    public static partial class TooltipHandler
     {
         public static void TipRegion(Rect rect, string tip) { }
         public static void TipRegion(Rect rect, TaggedString tip) { }
     }
 
-    public static class Widgets
+    public static partial class Widgets
     {
         public static List<(string label, Rect rect)> drawn = new List<(string, Rect)>();
         public static Texture2D CheckboxOnTex = new Texture2D(), CheckboxOffTex = new Texture2D();
@@ -81,7 +81,7 @@ namespace Verse
         public static void DrawHighlightIfMouseover(Rect rect) { }
     }
 
-    public class Listing
+    public partial class Listing
     {
         public Rect listingRect;
         public float curX, curY;
@@ -107,7 +107,7 @@ namespace Verse
         public void NewColumn() { curY = 0f; curX += ColumnWidth + ColumnSpacing; }
     }
 
-    public class Listing_Standard : Listing
+    public partial class Listing_Standard : Listing
     {
         public Rect Label(string label, float maxHeight = -1f, string tooltip = null)
         {
@@ -130,7 +130,7 @@ namespace Verse
         public bool ButtonText(string label, string highlightTag = null, float widthPct = 1f) => Widgets.ButtonText(GetRect(30f, widthPct), label);
     }
 
-    public abstract class Window
+    public abstract partial class Window
     {
         public Rect windowRect = new Rect(0, 0, 900, 700);
         public bool doCloseX, doCloseButton, forcePause, absorbInputAroundWindow, closeOnClickedOutside, draggable;
@@ -143,7 +143,7 @@ namespace Verse
         public virtual void Close(bool doCloseSound = true) => Find.WindowStack.TryRemove(this, doCloseSound);
     }
 
-    public class WindowStack
+    public partial class WindowStack
     {
         public List<Window> windows = new List<Window>();
         public int Count => windows.Count;
@@ -172,7 +172,7 @@ namespace Verse
 
     public enum MenuOptionPriority { Low, Default, High }
 
-    public class FloatMenuOption
+    public partial class FloatMenuOption
     {
         public string Label;
         public Action action;
@@ -182,7 +182,7 @@ namespace Verse
         public void Chosen(bool colonistOrdering = false) => action?.Invoke();
     }
 
-    public class FloatMenu : Window
+    public partial class FloatMenu : Window
     {
         public List<FloatMenuOption> options;
         public FloatMenu(List<FloatMenuOption> options) { this.options = options; }
@@ -197,14 +197,14 @@ namespace Verse
         }
     }
 
-    public abstract class Gizmo
+    public abstract partial class Gizmo
     {
         public bool disabled;
         public string disabledReason;
         public void Disable(string reason = null) { disabled = true; disabledReason = reason; }
     }
 
-    public abstract class Command : Gizmo
+    public abstract partial class Command : Gizmo
     {
         public string defaultLabel, defaultDesc;
         public Texture icon;
@@ -213,13 +213,13 @@ namespace Verse
         public virtual void ProcessInput(Event ev) { }
     }
 
-    public class Command_Action : Command
+    public partial class Command_Action : Command
     {
         public Action action;
         public override void ProcessInput(Event ev) => action();
     }
 
-    public class Command_Toggle : Command
+    public partial class Command_Toggle : Command
     {
         public Func<bool> isActive;
         public Action toggleAction;
