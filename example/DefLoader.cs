@@ -24,7 +24,11 @@ namespace Example
                 foreach (XElement e in XDocument.Load(file).Root.Elements())
                 {
                     Type type = FindType(e.Attribute("Class")?.Value ?? e.Name.LocalName, typeof(Def));
-                    if (type == null) throw new InvalidDataException(file + ": no def type " + e.Name.LocalName);
+                    if (type == null)
+                    {
+                        Log.Error(Path.GetFileName(file) + ": no def type " + (e.Attribute("Class")?.Value ?? e.Name.LocalName));
+                        continue;
+                    }
                     var def = (Def)Fill(type, e);
                     def.modContentPack = pack;
                     defs.Add(def);
@@ -36,10 +40,12 @@ namespace Example
             return defs;
         }
 
-        static Type FindType(string name, Type baseType) =>
-            GenTypes.AllTypes.Where(t => baseType.IsAssignableFrom(t)).FirstOrDefault(t => t.FullName == name)
-            ?? GenTypes.AllTypes.Where(t => baseType.IsAssignableFrom(t)).FirstOrDefault(t => t.Name == name)
-            ?? GenTypes.GetTypeInAnyAssembly(name);
+        static Type FindType(string name, Type baseType)
+        {
+            var fits = GenTypes.AllTypes.Where(t => baseType.IsAssignableFrom(t) && (t.FullName == name || t.Name == name)).ToList();
+            if (fits.Count > 1 && fits.All(t => t.FullName != name)) Log.Error("ambiguous class " + name + ": " + string.Join(", ", fits));
+            return fits.FirstOrDefault(t => t.FullName == name) ?? fits.FirstOrDefault() ?? GenTypes.GetTypeInAnyAssembly(name);
+        }
 
         static object Fill(Type type, XElement e)
         {
@@ -47,8 +53,8 @@ namespace Example
             foreach (XElement child in e.Elements())
             {
                 FieldInfo f = type.GetField(child.Name.LocalName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-                if (f == null) throw new InvalidDataException(type.Name + " has no field " + child.Name.LocalName);
-                SetValue(obj, f, child);
+                if (f == null) Log.Error(type.Name + " has no field " + child.Name.LocalName);
+                else SetValue(obj, f, child);
             }
             return obj;
         }
@@ -65,7 +71,13 @@ namespace Example
 
         static object Read(Type t, XElement e)
         {
-            if (e.Attribute("Class") is XAttribute cls) return Fill(FindType(cls.Value, t), e);
+            if (e.Attribute("Class") is XAttribute cls)
+            {
+                Type sub = FindType(cls.Value, t);
+                if (sub != null) return Fill(sub, e);
+                Log.Error("no class " + cls.Value);
+                return null;
+            }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 Type itemType = t.GetGenericArguments()[0];
@@ -90,7 +102,12 @@ namespace Example
         static object Parse(Type t, string s)
         {
             if (t == typeof(string)) return s;
-            if (t == typeof(Type)) return GenTypes.GetTypeInAnyAssembly(s) ?? throw new InvalidDataException("no type " + s);
+            if (t == typeof(Type))
+            {
+                Type found = FindType(s, typeof(object));
+                if (found == null) Log.Error("no type " + s);
+                return found;
+            }
             if (t.IsEnum) return Enum.Parse(t, s.Replace('|', ','));
             if (t.IsPrimitive) return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
             float[] n = s.Trim('(', ')').Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using HarmonyLib;
 using RimWorld;
+using RimWorld.Planet;
 using Verse;
 
 namespace Example
@@ -21,8 +22,9 @@ namespace Example
 
         public static string FindRoot()
         {
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-                if (File.Exists(Path.Combine(dir.FullName, "About", "About.xml"))) return dir.FullName;
+            foreach (string start in new[] { AppContext.BaseDirectory, Environment.CurrentDirectory })
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                    if (File.Exists(Path.Combine(dir.FullName, "About", "About.xml"))) return dir.FullName;
             throw new DirectoryNotFoundException("About/About.xml not found above " + AppContext.BaseDirectory);
         }
 
@@ -51,22 +53,19 @@ namespace Example
             }
         }
 
-        public static Map NewGame(int size = 40, int colonists = 3)
+        // As the host starts a new game: the scenario (a plain one that lands the colonists, unless given), a world from
+        // WorldGenerator, then the start (PageUtility.InitGameStart): home settlement, map from MapGenerator, scenario parts.
+        public static Map NewGame(int size = 40, int colonists = 3, Scenario scenario = null)
         {
             Boot();
             Current.Game = new Game();
-            Current.ProgramState = ProgramState.MapInitializing;
-            foreach (FactionDef fd in DefDatabase<FactionDef>.AllDefs)
-                Find.FactionManager.Add(new Faction { def = fd, loadID = Find.FactionManager.allFactions.Count, Name = fd.label });
-            var map = new Map(Find.UniqueIDsManager.GetNextMapID(), new IntVec3(size, 1, size));
-            Current.Game.AddMap(map);
-            map.FillComponents();
-            PawnKindDef kind = DefDatabase<PawnKindDef>.GetNamed("Colonist");
-            for (int i = 0; i < colonists; i++)
-                GenSpawn.Spawn(PawnGenerator.GeneratePawn(kind, Faction.OfPlayer), map.Center + new IntVec3(i, 0, 0), map);
-            foreach (MapComponent c in map.components) c.FinalizeInit();
-            Current.ProgramState = ProgramState.Playing;
-            return map;
+            Current.ProgramState = ProgramState.Entry;
+            Current.Game.Scenario = scenario ?? new Scenario { name = "Stand-in", parts = { new ScenPart_PlayerPawnsArriveMethod() } };
+            Find.GameInitData.mapSize = size;
+            Find.GameInitData.startingPawnCount = colonists;
+            Current.Game.World = WorldGenerator.GenerateWorld(1f, "stand-in", OverallRainfall.Normal, OverallTemperature.Normal, OverallPopulation.Normal);
+            PageUtility.InitGameStart();
+            return Find.CurrentMap;
         }
 
         public static void Tick(int ticks)

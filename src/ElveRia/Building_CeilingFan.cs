@@ -1,4 +1,5 @@
 using RimWorld;
+using RenlaLix;
 using UnityEngine;
 using Verse;
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text;
 using Multiplayer.API;
+using RenlaLix;
 using RimWorld;
 using UnityEngine;
 using Verse;

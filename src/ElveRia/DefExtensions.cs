@@ -1,4 +1,5 @@
 using Verse;
+using RenlaLix;
 
 namespace ElveRia
 {
@@ -14,7 +15,7 @@ namespace ElveRia
             {
                 def.comps.Add(new CompProperties_Pipe
                 {
-                    mode = PipeType.Heating
+                    mode = RenlaLix.PipeType.Heating
                 });
 
                 // CoolingRadiator gets a fixed 12500 capacity nuclear boiler with no thermostat
@@ -33,7 +34,7 @@ namespace ElveRia
             {
                 var pipe = new CompProperties_Pipe
                 {
-                	mode = PipeType.Heating
+                	mode = RenlaLix.PipeType.Heating
                 };
 
                 HotWaterTank.comps.Add(pipe);

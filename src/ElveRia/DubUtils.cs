@@ -1,4 +1,5 @@
 using System;
+using RenlaLix;
 using UnityEngine;
 using Verse;
 

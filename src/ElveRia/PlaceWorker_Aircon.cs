@@ -1,4 +1,5 @@
 using System.Linq;
+using RenlaLix;
 using RimWorld;
 using UnityEngine;
 using Verse;

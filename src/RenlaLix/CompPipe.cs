@@ -1,4 +1,5 @@
 using System.Linq;
+using ElveRia;
 using RimWorld;
 using UnityEngine;
 using Verse;
@@ -91,7 +92,7 @@ namespace RenlaLix
 
             // Normal ticks pull once every 60 ticks. Rare ticks come every 250 ticks, roughly four
             // of those steps, hence the multiplier of 4 there.
-            if (this.IsHashIntervalTick(60))
+            if (parent.IsHashIntervalTick(60))
             {
                 Felch(1);
             }

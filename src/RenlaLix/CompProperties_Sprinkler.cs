@@ -7,7 +7,7 @@ namespace RenlaLix
 	{
 		public CompProperties_Sprinkler()
 		{
-			this.compClass = typeof(CompAirconBaseUnit);
+			this.compClass = typeof(ElveRia.CompAirconBaseUnit);
 		}
 
 		/// <summary>

@@ -10,7 +10,7 @@ namespace RenlaLix
 	{
 		public CompProperties_SaunaHeater()
 		{
-			this.compClass = typeof(CompBoiler);
+			this.compClass = typeof(Comp_SaunaHeater);
 		}
 
 		public GraphicData effects;
@@ -110,7 +110,7 @@ namespace RenlaLix
 
 		public override void CompTick()
 		{
-			if (this.IsHashIntervalTick(60))
+			if (this.parent.IsHashIntervalTick(60))
 			{
 				// The room role is rechecked each 60 ticks. It drives the inspect message and the
 				// question-mark overlay.

@@ -84,7 +84,7 @@ public class GridLayer : ICellBoolGiver, IExposable
     {
         // Saved as ushort values; the mapping covers 0 to 100, e.g. 50 becomes 32768 and reads
         // back as about 50.0008.
-        MapExposeUtility.ExposeUshort(map, c => CompoundFloatToShort(ValueAt(c)), delegate (IntVec3 c, ushort val)
+        MapExposeUtility.ExposeUshort(map, c => CompoundFloatToShort(ValueAtFloat(c)), delegate (IntVec3 c, ushort val)
         {
             Grid[map.cellIndices.CellToIndex(c)] = compoundShortToFloat(val);
         }, "Grid");

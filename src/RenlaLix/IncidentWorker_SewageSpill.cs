@@ -28,16 +28,13 @@ internal class IncidentWorker_SewageSpill : IncidentWorker
         // Position is read before Destroy, since the parent has no position once destroyed.
         pipe.parent.Destroy(DestroyMode.KillFinalize);
         var filth = ThingMaker.MakeThing(DubDef.FilthFaeces) as Filth;
-        IntVec3 outPut;
-        do
-        {
-            outPut = IntVec3.Invalid;
-        }
-        while (AccessTools.Method(typeof(GenPlace), "TryFindPlaceSpotNear").Invoke(null, [loc, map, filth, true, outPut, null]) is true);
+        object[] args = [loc, map, filth, true, IntVec3.Invalid, null];
+        var outPut = AccessTools.Method(typeof(GenPlace), "TryFindPlaceSpotNear").Invoke(null, args) is true ? (IntVec3)args[4] : loc;
 
         // Thickness is set to 20 and then raised once more.
         filth.thickness = 20;
         filth.ThickenFilth();
+        GenSpawn.Spawn(filth, outPut, map);
         SendStandardLetter(parms, filth);
         return true;
     }

@@ -11,7 +11,7 @@ internal class JobDriver_DrainWater : JobDriver
         return pawn.Reserve(job.targetA, job, 1, -1, null, errorOnFailed);
     }
 
-    protected override IEnumerable<Toil> MakeNewToils()
+    public override IEnumerable<Toil> MakeNewToils()
     {
         // Stops if the drain designation is removed before arrival.
         yield return Toils_Goto.GotoThing(TargetIndex.A, PathEndMode.InteractionCell)

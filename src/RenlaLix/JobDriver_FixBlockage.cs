@@ -21,7 +21,7 @@ internal class JobDriver_FixBlockage : JobDriver
     /// The fail condition covers the whole job, and the separate toil checks guard against
     /// despawning while walking or plunging.
     /// </summary>
-    protected override IEnumerable<Toil> MakeNewToils()
+    public override IEnumerable<Toil> MakeNewToils()
     {
         this.FailOnDespawnedNullOrForbidden(TargetIndex.A);
         yield return Toils_Goto.GotoThing(TargetIndex.A, PathEndMode.Touch)

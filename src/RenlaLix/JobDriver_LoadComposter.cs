@@ -23,7 +23,7 @@ internal class JobDriver_LoadComposter : JobDriver
         return pawn.Reserve(Barrel, job, 1, -1, null) && pawn.Reserve(CompostingMaterial, job, 1, -1, null);
     }
 
-    protected override IEnumerable<Toil> MakeNewToils()
+    public override IEnumerable<Toil> MakeNewToils()
     {
         this.FailOnDespawnedNullOrForbidden(TargetIndex.A);
         this.FailOnBurningImmobile(TargetIndex.A);

@@ -17,7 +17,7 @@ public class JobDriver_LoadFridge : JobDriver
     public Building_Fridge fridge => (Building_Fridge)job.GetTarget(TargetIndex.A).Thing;
     public Thing Food => job.GetTarget(TargetIndex.B).Thing;
 
-    protected override IEnumerable<Toil> MakeNewToils()
+    public override IEnumerable<Toil> MakeNewToils()
     {
         this.FailOnDespawnedNullOrForbidden(TargetIndex.A);
         this.FailOnBurningImmobile(TargetIndex.A);

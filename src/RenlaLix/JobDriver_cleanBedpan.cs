@@ -15,7 +15,7 @@ internal class JobDriver_cleanBedpan : JobDriver
         return pawn.Reserve(job.targetA, job, 1, -1, null);
     }
 
-    protected override IEnumerable<Toil> MakeNewToils()
+    public override IEnumerable<Toil> MakeNewToils()
     {
         yield return Toils_Goto.GotoThing(TargetIndex.A, PathEndMode.Touch)
             .FailOnDespawnedOrNull(TargetIndex.A);

@@ -12,7 +12,7 @@ internal class JobDriver_emptyLatrine : JobDriver
         return pawn.Reserve(job.targetA, job, 1, -1, null);
     }
 
-    protected override IEnumerable<Toil> MakeNewToils()
+    public override IEnumerable<Toil> MakeNewToils()
     {
         yield return new Toil().FailOnDestroyedNullOrForbidden(TargetIndex.A);
         yield return Toils_Reserve.Reserve(TargetIndex.A, 1);

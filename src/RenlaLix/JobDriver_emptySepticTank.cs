@@ -16,7 +16,7 @@ internal class JobDriver_emptySepticTank : JobDriver
 
     public CompSepticTank comp => tank.GetComp<CompSepticTank>();
 
-    protected override IEnumerable<Toil> MakeNewToils()
+    public override IEnumerable<Toil> MakeNewToils()
     {
         yield return new Toil().FailOnDestroyedNullOrForbidden(TargetIndex.A);
         yield return Toils_Reserve.Reserve(TargetIndex.A, 1);
@@ -34,6 +34,7 @@ internal class JobDriver_emptySepticTank : JobDriver
             if (comp.sewageBuffer <= 0)
             {
                 EndJobWith(JobCondition.Incompletable);
+                return;
             }
 
             // Rounded up like the latrine; for example 0.4 sewage gives 1 sludge.

@@ -5,6 +5,7 @@ using RimWorld;
 using Verse;
 using UnityEngine;
 using Verse.AI;
+using ElveRia;
 using RenlaLix;
 using DubCore;
 

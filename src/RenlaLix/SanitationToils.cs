@@ -30,9 +30,8 @@ namespace RenlaLix
                 // non-pipe sources.
                 if (comp != null && !comp.pipeNet.PullWater(0.5f, out contam))
                 {
-                    // Ending the job does not stop this delegate, so a bottle is still created
-                    // after a failed pull.
                     toil.actor.jobs.curDriver.EndJobWith(JobCondition.Incompletable);
+                    return;
                 }
 
                 var bucket = (toil.actor.CurJob.targetA.Thing as Building_washbucket);
@@ -50,6 +49,7 @@ namespace RenlaLix
                 if (thing == null)
                 {
                     Log.Error("Couldnt create water");
+                    return;
                 }
                 thing.TryGetComp<CompContamination>().level = contam;
                 if (carryBottle)
@@ -72,6 +72,7 @@ namespace RenlaLix
                         if (comp != null && !comp.pipeNet.PullWater(0.5f, out contam))
                         {
                             toil.actor.jobs.curDriver.EndJobWith(JobCondition.Incompletable);
+                            return;
                         }
 
 

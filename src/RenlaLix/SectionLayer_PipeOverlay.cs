@@ -33,7 +33,7 @@ namespace RenlaLix
 					{
 						foreach (var current2 in map.mapDrawer.sections[current.x, current.z].layers)
 						{
-							if (current2 is SectionLayer_PipeOverlay)
+							if (current2 is SectionLayer_PipeOverlay overlay && overlay.mode == mode)
 							{
 								if (!current2.Visible)
 								{
@@ -58,6 +58,12 @@ namespace RenlaLix
 
 		public override void DrawLayer()
 		{
+			// An air-con unit that is selected asks for its duct net to be shown.
+			if (mode == PipeType.Air && DubUtils.Hygiene(Map).MarkHeatingForDraw)
+			{
+				this.DrawAllTileOverlays();
+				base.DrawLayer();
+			}
 			if (Find.DesignatorManager.SelectedDesignator is Designator_Build des)
 			{
 				if (des.PlacingDef is ThingDef def && def.comps.OfType<CompProperties_Pipe>().Any(x => x.mode == this.mode))

@@ -47,6 +47,7 @@ namespace Rimatomics
                 if (Facility.Used(actor.skills.GetSkill(SkillDefOf.Intellectual).Level, Facility.Fails))
                 {
                     EndJobWith(JobCondition.Incompletable);
+                    return;
                 }
 
                 // Do Work

@@ -2,7 +2,6 @@ using RimWorld;
 using System.Collections.Generic;
 using Verse;
 using Verse.AI;
-using MultiplayerAPI;
 
 namespace Rimatomics
 {

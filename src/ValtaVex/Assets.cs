@@ -74,7 +74,7 @@ namespace ValtaVex
                         if (ass == null)
                         {
                             Log.Error("Failed to load AssetLibrary " + x.Name);
-                            break;
+                            continue;
                         }
 
                         AssetLibrary.Add(ass);

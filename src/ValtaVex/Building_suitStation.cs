@@ -97,12 +97,12 @@ namespace ValtaVex
 
         public void TryAssignPawn(Pawn pawn)
         {
-
+            assignedPawn = pawn;
         }
 
         public void TryUnassignPawn(Pawn pawn)
         {
-
+            if (assignedPawn == pawn) assignedPawn = null;
         }
 
         public IEnumerable<Pawn> AssigningCandidates

@@ -149,7 +149,7 @@ namespace ValtaVex
                 {
 
                     List<FloatMenuOption> options = new List<FloatMenuOption>();
-                    for (int i = 0; i < gas.Molecule.Length; i++)
+                    for (int i = 0; i < liquid.Molecule.Length; i++)
                     {
                         options.Add(fuckface(i));
                     }

@@ -5,7 +5,6 @@ using Verse;
 using System.Collections.Generic;
 using RimWorld;
 using UnityEngine;
-using UnityEngine.Rendering;
 using Verse.Sound;
 using Verse.Noise;
 using ValtaVex;
@@ -198,7 +197,7 @@ namespace ValtaVex
         /// Moves Current toward Target by a share DeltaTime*InterpSpeed, capped at 1 so it never
         /// overshoots; e.g. 0 to 10 with 0.1 and 5 gives 5.
         /// </summary>
-        public static float FInterpTo(float Current, float Target, float DeltaTime, float InterpSpeed)
+        public static float FInterpTo(this float Current, float Target, float DeltaTime, float InterpSpeed)
         {
             // A non-positive speed snaps straight to Target.
             if (InterpSpeed <= 0f)

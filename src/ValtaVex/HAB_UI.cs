@@ -88,7 +88,7 @@ namespace ValtaVex
             var co2 = comp.checkCell(index, 1);
             Widgets.FillableBar(habrect.BottomPart(habJib), co2, HAB_UI.co2tex, HAB_UI.BarBg, true);
             // Divides by 50000 before formatting as a percent, e.g. 500 reads as 1.0000%.
-            Widgets.Label(habrect.RightPart(indent), "CO2 : " + (co2 / 500 / 100).ToStringPercent("0.0000"));
+            Widgets.Label(habrect.RightPart(indent), "CO2 : " + (comp.CG[1, index] / 500 / 100).ToStringPercent("0.0000"));
             TooltipHandler.TipRegion(habrect, "HAB Carbon dioxide level");
             Mouse.IsOver(habrect);
             habrect.y = habrect.yMax;

@@ -111,7 +111,7 @@ namespace ValtaVex {
                             // Start skips pawns that need no suit; end skips pawns needing a full
                             // outfit. Both search the map of the pawn whose gizmos were drawn.
                             if (EVAUtil.outfitNeeded(pawn) != outfitStatus.noneNeeded) {
-                                var best = DubUtils.AirComp(__instance.Map).FindBestEVA(pawn, EVAUtil.outfitNeeded(pawn));
+                                var best = EVAUtil.FindBestEVA(pawn, __instance.Map);
                                 if (best != null) {
                                     var job = new Job(DefDatabase<JobDef>.GetNamed("startEVA", true), best);
                                     pawn.jobs.TryTakeOrderedJob(job);
@@ -129,7 +129,7 @@ namespace ValtaVex {
                         SoundDefOf.Click.PlayOneShotOnCamera();
                         foreach (var pawn in Find.Selector.SelectedObjects.OfType<Pawn>()) {
                             if (EVAUtil.outfitNeeded(pawn) != outfitStatus.Full) {
-                                var best = DubUtils.AirComp(__instance.Map).FindBestEVA(pawn, EVAUtil.outfitNeeded(pawn));
+                                var best = EVAUtil.FindBestEVA(pawn, __instance.Map);
 
                                 if (best != null) {
                                     var job = new Job(DefDatabase<JobDef>.GetNamed("endEVA", true), best);

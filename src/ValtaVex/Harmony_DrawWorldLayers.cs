@@ -1,6 +1,5 @@
 using HarmonyLib;
 using RimWorld;
-using RimWorld.BaseGen;
 using RimWorld.Planet;
 using System.IO;
 using UnityEngine;

@@ -3,8 +3,6 @@ using HarmonyLib;
 using RimWorld;
 using RimWorld.Planet;
 using Verse.Sound;
-using RimWorld.QuestGen;
-using RimWorld.BaseGen;
 using UnityEngine;
 
 namespace ValtaVex

@@ -48,7 +48,7 @@ public static class Harmony_JobGiver_GetRest
 		}
 		else
 		{
-			int num = pawn.HourOfDay();
+			int num = GenLocalDate.HourOfDay(pawn);
 			// Non-humanlike pawns have no timetable: hours 7 through 21 count as Anything, all
 			// other hours as Sleep.
 			timeAssignmentDef = ((num >= 7 && num <= 21) ? TimeAssignmentDefOf.Anything : TimeAssignmentDefOf.Sleep);

@@ -26,6 +26,7 @@ internal static class Harmony_DrawOptionListing
 }
 
 [StaticConstructorOnStartup]
+[HarmonyPatch(typeof(MainMenuDrawer), "MainMenuOnGUI")]
 internal static class Harmony_MainMenuOnGUI
 {
     private static readonly Vector2 LudeonLogoSize = new(200f, 58f);
@@ -102,6 +103,7 @@ internal static class Harmony_MainMenuOnGUI
 }
 
 [StaticConstructorOnStartup]
+[HarmonyPatch(typeof(UI_BackgroundMain), "BackgroundOnGUI")]
 internal static class Harmony_BackgroundOnGUI
 {
     public static float fade;

@@ -61,7 +61,7 @@ namespace ValtaVex
                     // place.
                     if (!SnowGrid.CanCoexistWithSnow(__instance.def))
                     {
-                        DubUtils.DustComp(__instance.Map).DustGrid.SetAt(bIV, 0f, true, true, Verse.MapMeshFlag.None);
+                        DubUtils.DustComp(__instance.Map).DustGrid.SetAt(bIV, 0f, true, true, Verse.MapMeshFlag.Snow);
                     }
                 }
             }
@@ -108,7 +108,7 @@ namespace ValtaVex
                 }
                 __instance.Map.flecks.CreateFleck(FCD);
                 // Every cell the blast reaches loses its dust, so explosions clear floors.
-                DubUtils.DustComp(__instance.Map).DustGrid.SetAt(c, 0f, true, true, Verse.MapMeshFlag.None);
+                DubUtils.DustComp(__instance.Map).DustGrid.SetAt(c, 0f, true, true, Verse.MapMeshFlag.Snow);
             }
         }
     }

@@ -17,6 +17,10 @@ public class IncidentWorker_Accidents : IncidentWorker
         var map = (Map)parms.target;
         // A single awake pawn that is not in bed is picked, and every hit below lands on it.
         var pawn = map.mapPawns.AllPawns.Where(p => !p.InBed() && p.Awake()).RandomElement();
+        if (pawn is null)
+        {
+            return false;
+        }
 
         // Draws and discards one random value, which advances the random state before the rolls
         // below.

@@ -65,17 +65,17 @@ namespace ValtaVex
             Toil Fillao2 = new Toil();
             Fillao2.defaultDuration = 1000;
             Fillao2.defaultCompleteMode = ToilCompleteMode.Delay;
-            // Ends with success once oxygen passes 50%; with no suit it keeps going while a
-            // station is present, else the job is incompletable.
+            // Ends with success once oxygen passes 50%; without a suit or a station the job is
+            // incompletable.
             Fillao2.AddEndCondition(() =>
             {
 
                 // A suit at exactly 50% oxygen still counts as needing more.
-                if((this.suit == null || !(this.suit.getPercentO2 > 0.5f)))
+                if((this.suit != null && !(this.suit.getPercentO2 > 0.5f)))
                 {
                     return station != null ? JobCondition.Ongoing : JobCondition.Incompletable;
                 }
-                return JobCondition.Succeeded;
+                return this.suit == null ? JobCondition.Incompletable : JobCondition.Succeeded;
             });
             // Each tick pulls from the station's gas grid: inlet 0 for oxygen at rate 100 and
             // inlet 2 for helium at rate 50, with pressure capped at 1000.

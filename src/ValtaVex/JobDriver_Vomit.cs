@@ -14,7 +14,7 @@ namespace ValtaVex
     public class JobDriver_Vomit : JobDriver
     {
         /// <summary>
-        /// Only ticksLeft is saved, so after a load suited is false until initAction runs again.
+        /// Only ticksLeft is saved; suited is worked out again when the toils are built.
         /// </summary>
         private bool suited;
 
@@ -33,6 +33,7 @@ namespace ValtaVex
 
 		public override IEnumerable<Toil> MakeNewToils()
         {
+			this.suited = DubUtils.SuitedUp(pawn);
 			Toil toil = new Toil();
 			toil.initAction = delegate ()
 			{
@@ -83,8 +84,6 @@ namespace ValtaVex
 				}
 			};
 			toil.defaultCompleteMode = ToilCompleteMode.Never;
-			// This runs when toils are built, before initAction sets suited, so the effect is
-			// added unless suited was already true.
 			if (!this.suited)
 			{
 				toil.WithEffect(EffecterDefOf.Vomit, TargetIndex.A);

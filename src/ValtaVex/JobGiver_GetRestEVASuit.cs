@@ -141,8 +141,8 @@ namespace ValtaVex
 
         private Thing FindBestReStation(Pawn pawn)
         {
-            // Station must be free, reservable, in Ready locker state and set to autoRest.
-            Predicate<Thing> validator = (Thing x) => { return !x.IsForbidden(pawn) && pawn.CanReserve(x, 1, -1, null, false) && (EVAUtil.lockerStatus(x as Building_suitStation) == EVAUtil.states.Ready) && (x as Building_suitStation).autoRest; }; 
+            // Station must be free, reservable, empty and set to autoRest.
+            Predicate<Thing> validator = (Thing x) => { return !x.IsForbidden(pawn) && pawn.CanReserve(x, 1, -1, null, false) && (EVAUtil.lockerStatus(x as Building_suitStation) == outfitStatus.Empty) && (x as Building_suitStation).autoRest; }; 
             ThingRequest thingReq = ThingRequest.ForDef(DubDef.SuitStation);
             PathEndMode peMode = PathEndMode.ClosestTouch;
             Thing result;

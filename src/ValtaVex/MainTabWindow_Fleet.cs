@@ -113,7 +113,7 @@ namespace ValtaVex
                 DrawCargoRect(RightMostPanel);
             }
 
-            if (this.selectedShip.ShipConfig == shipConfig.Passenger)
+            if (this.selectedShip.ShipConfig == shipConfig.Crew)
             {
                 Widgets.DrawMenuSection(launchstatusRect2);
                 if (selectedShip.crewManifest.NullOrEmpty())

@@ -102,13 +102,13 @@ public class MapComp_Dust : MapComponent
 			var count = Mathf.Clamp(current + 2f, 0f, 100f);
 
 			count = Mathf.Min(count, wanted);
-			DustGrid.SetAt(c, count, updateAdjacent: true, regenMesh: true, MapMeshFlag.Snow);
+			DustGrid.SetAt(c, count, regen: true, setdirty: true, MapMeshFlag.Snow);
 		}
 		else if (current > wanted)
 		{
 			var count = Mathf.Clamp(current - 2f, 0f, 100f);
 			count = Mathf.Max(count, wanted);
-			DustGrid.SetAt(c, count, updateAdjacent: true, regenMesh: true, MapMeshFlag.Snow);
+			DustGrid.SetAt(c, count, regen: true, setdirty: true, MapMeshFlag.Snow);
 		}
 	}
 

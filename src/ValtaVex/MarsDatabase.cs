@@ -19,6 +19,11 @@ namespace ValtaVex
 
         public static XDocument CustomXML;
 
+        static MarsDatabase()
+        {
+            LoadMarsDatabase();
+        }
+
         public static IEnumerable<T> DefsToGoInDatabase<T>()
         {
             return AllDefx.OfType<T>();

@@ -281,9 +281,7 @@ namespace ValtaVex
             var hediff = this.pawn.health.hediffSet.GetFirstHediffOfDef(def);
             if (hediff == null)
             {
-                // The hediff is created through o2saturation whatever def was passed. The lookup
-                // is then retried for the requested def.
-                HealthUtility.AdjustSeverity(pawn, DubDef.o2saturation, .01f);
+                HealthUtility.AdjustSeverity(pawn, def, .01f);
                 hediff = this.pawn.health.hediffSet.GetFirstHediffOfDef(def);
             }
 

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using RimWorld;
 using Verse;
-using static RimWorld.ColonistBar;
 using ValtaVex;
-using MultiplayerAPI;
 using static System.Math;
 using SharpDX.XInput;
 
@@ -83,7 +81,7 @@ namespace ValtaVex
 		{
 			if (Lander == null)
 			{
-				Log.Error("Tried opening onboard cam with no lander");
+				Verse.Log.Error("Tried opening onboard cam with no lander");
 				return;
 			}
 			ViewingOnboard = true;
@@ -91,7 +89,7 @@ namespace ValtaVex
 			CamGirl.SetActive(true);
 			if (CamGirl.HasGamepad)
 			{
-				Log.Warning("Controller IsConnected");
+				Verse.Log.Warning("Controller IsConnected");
 			}
 			Vector3 position = CamGirl.camgirl.gameObject.transform.position;
 			// The camera is raised 50 above the meta-overlay layer so it renders above everything

@@ -1,7 +1,6 @@
 using System.Linq;
 using HarmonyLib;
 using System.Text;
-using LudeonTK;
 using RimWorld;
 using RimWorld.Planet;
 using UnityEngine;

@@ -85,7 +85,7 @@ namespace ValtaVex
         {
             // Building_Pipe parents are never put in pipeComps, so this removal mirrors the add in
             // PostSpawnSetup.
-            if (!(parent is Building_Pipe))
+            if (!(parent is RenlaLix.Building_Pipe))
             {
                 map.GetComponent<MapComponent_PipeGrid>().pipeComps.Remove(this);
             }
@@ -97,7 +97,7 @@ namespace ValtaVex
         public override void PostSpawnSetup(bool respawningAfterLoad)
         {
             base.PostSpawnSetup(respawningAfterLoad);
-            if (!(parent is Building_Pipe))
+            if (!(parent is RenlaLix.Building_Pipe))
             {
                 parent.Map.GetComponent<MapComponent_PipeGrid>().pipeComps.Add(this);
             }

@@ -18,11 +18,11 @@ namespace ValtaVex
         {
 
             /// <summary>
-            /// Prefix casts the parent but does nothing with the result.
+            /// Ship buildings connect through the custom transmitter search.
             /// </summary>
             public static void Prefix(CompPower pc)
             {
-                var thinga = pc.parent as Fleet_ShipBuilding;
+                PullASwapper = pc.parent is Fleet_ShipBuilding;
 
             }
             /// <summary>
@@ -41,7 +41,7 @@ namespace ValtaVex
         {
             public static void Prefix(CompPower __instance)
             {
-                var thinga = __instance.parent as Fleet_ShipBuilding;
+                PullASwapper = __instance.parent is Fleet_ShipBuilding;
 
             }
             public static void Postfix()
@@ -53,7 +53,7 @@ namespace ValtaVex
         
 
         /// <summary>
-        /// Gate for the custom transmitter search; every path shown only sets it to false.
+        /// Gate for the custom transmitter search, set while a ship building connects.
         /// </summary>
         public static bool PullASwapper = false;
 

@@ -214,8 +214,7 @@ namespace ValtaVex
                     }
                 }
                 __result = true;
-                // Returning true still runs the original method after __result is set.
-                return true;
+                return false;
             }
         }
 

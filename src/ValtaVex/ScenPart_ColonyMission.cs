@@ -52,6 +52,8 @@ namespace ValtaVex
         public override void GenerateIntoMap(Map map)
 		{
             WorldComp_Fleet world_Comp = Find.World.GetComponent<WorldComp_Fleet>(); ;
+            world_Comp.MissionMode = MissionMode;
+            if (fastMode) world_Comp.timerSpeed = 10;
             // Looks up the location def whose tile matches this map; if no def matches, this is
             // null and the loop below throws.
             LocationDef locationDef = DefDatabase<LocationDef>.AllDefs.Where(d => d.Tile == map.Tile).FirstOrDefault();

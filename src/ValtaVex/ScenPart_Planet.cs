@@ -2,7 +2,6 @@ using System.Linq;
 using RimWorld;
 using Verse;
 using RimWorld.Planet;
-using Verse.Grammar;
 
 namespace ValtaVex
 {
@@ -48,6 +47,7 @@ namespace ValtaVex
                     // same tile as both.
                     w.Tile = TileFinder.RandomStartingTile();
                     w.destinationTile = TileFinder.RandomStartingTile();
+                    w.period = Rand.Range(60000, 240000);
                     Find.WorldObjects.Add(w);
                 }
         }

@@ -112,9 +112,9 @@ namespace ValtaVex
         {
 			Scribe_Collections.Look(ref this.enginesFailures, "enginesFailures", LookMode.Undefined, Array.Empty<object>());
 			Scribe_Collections.Look<ThingManifest>(ref this.cargoManifest, "cargoManifest", LookMode.Undefined, Array.Empty<object>());
-			// Crew pawns are saved deep, so they are stored inside this record rather than as
-			// references to pawns saved elsewhere.
-			Scribe_Collections.Look<Pawn>(ref this.crewManifest, "crewManifest", LookMode.Deep, Array.Empty<object>());
+			// Crew pawns are saved where they are held (a map or the world pawns); this record keeps
+			// references to them.
+			Scribe_Collections.Look<Pawn>(ref this.crewManifest, "crewManifest", LookMode.Reference, Array.Empty<object>());
 			Scribe_Values.Look<int>(ref this.shipID, "shipID", 0, false);
 			Scribe_Values.Look<int>(ref this.timer, "timer", 300000, false);
 			Scribe_Values.Look<float>(ref this.o2FuelTank, "o2FuelTank", 0f, false);
@@ -333,10 +333,10 @@ namespace ValtaVex
 				this.cargoManifest = MarsShipUtil.GenerateCargoManifest().ToList<ThingManifest>();
 				this.missionState = missionStatus.Preparing;
 				this.timer = 300000;
-				ShipEventDef shipEventDef = ShipEventDef.Named("Reentry");
-				if (shipEventDef != null)
+				ShipEventDef shipEventDef2 = ShipEventDef.Named("Reentry");
+				if (shipEventDef2 != null)
 				{
-					Find.LetterStack.ReceiveLetter(shipEventDef.label, string.Format(shipEventDef.letterText), LetterDefOf.PositiveEvent, null, null, null, null, null);
+					Find.LetterStack.ReceiveLetter(shipEventDef2.label, string.Format(shipEventDef2.letterText), LetterDefOf.PositiveEvent, null, null, null, null, null);
 				}
 			}
 		}

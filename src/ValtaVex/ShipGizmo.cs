@@ -68,7 +68,7 @@ namespace ValtaVex
                 Widgets.FillableBar(rect2.BottomPartPixels(8), ship.O2pc, o2text, Texture2D.blackTexture, true);
                 // Hovering shows the raw amount against tank capacity instead of the percentage.
                 if (Mouse.IsOver(rect2))
-                    Widgets.Label(rect2, $"O2 {ship.O2}/{ship.o2AirTank.capacity}");
+                    Widgets.Label(rect2, $"O2 {ship.O2}/{ship.o2AirTank.cap(0)}");
                 else
                     Widgets.Label(rect2, "O2 " + ship.O2pc.ToStringPercent("0.00"));
                 rect2.y = rect2.yMax;

@@ -48,6 +48,11 @@ namespace ValtaVex
         public int MaxPerShip = 0;
 
         public virtual AcceptanceReport Acceptance => true;
+
+        public ThingManifest toManifest()
+        {
+            return new ThingManifest { thing = this };
+        }
     }
 
     /// <summary>

@@ -20,12 +20,11 @@ public class WorkGiver_LoadPasteToSuit : WorkGiver_Scanner
 	}
 
 	/// <summary>
-	/// Scans the map's hungry pawns, not suit stations; HasJobOnThing rejects anything that isn't a
-	/// station holding a suit.
+	/// Scans the map's suit stations; HasJobOnThing rejects any station not holding a suit.
 	/// </summary>
 	public override System.Collections.Generic.IEnumerable<Thing> PotentialWorkThingsGlobal(Pawn pawn)
 	{
-		return pawn.Map.mapPawns.SpawnedHungryPawns;
+		return pawn.Map.listerThings.ThingsOfDef(DubDef.SuitStation);
 	}
 
 	public override bool HasJobOnThing(Pawn pawn, Thing t, bool forced = false)

@@ -5,6 +5,7 @@ using RimWorld;
 using UnityEngine;
 using Verse;
 using Verse.Sound;
+using DrawUtils = ElveRia.DubUtils;
 
 namespace ValtaVex;
 
@@ -152,7 +153,7 @@ public class Building_AirOutlet : Building
                 co2incident = false;
                 var flag = false;
                 var flag2 = false;
-                var num2 = airComp.checkCell(num, 0);
+                var num2 = airComp.CG[0, num];
                 if (num2 < 1000f)
                 {
                     SiphonWokers.PullGas(gasPipe, 0, ref num2, 1000f, GasGridID, Map, flowRate);
@@ -162,7 +163,7 @@ public class Building_AirOutlet : Building
                     airComp.CG[0, num] = num2;
                 }
 
-                var num3 = airComp.checkCell(num, 2);
+                var num3 = airComp.CG[2, num];
                 var num4 = num3;
                 if (num3 < 1000f)
                 {
@@ -171,16 +172,15 @@ public class Building_AirOutlet : Building
                     airComp.CG[2, num] = num4;
                 }
 
-                var num5 = airComp.checkCell(num, 1);
+                var num5 = airComp.CG[1, num];
                 if (num5 < 25f)
                 {
                     SiphonWokers.PullGas(gasPipe, 1, ref num5, 25f, GasGridID, Map, flowRate);
                     airComp.CG[1, num] = num5;
                 }
 
-                // Puff size falls as gas index 2 rises, and it is non-positive once the cell value
-                // reaches 2, which blocks the puff.
-                puff = 2f - num3;
+                // Puff size falls from 2 to 1 as gas index 2 rises to 1000.
+                puff = 2f - num3 / 1000f;
                 if ((flag || flag2) && puff > 0f) huffingAndPuffing = true;
             }
 
@@ -195,7 +195,7 @@ public class Building_AirOutlet : Building
             if (co2incident)
             {
                 graphInt = graphInt == 2 ? 3 : 2;
-                var num6 = airComp.checkCell(num, 1);
+                var num6 = airComp.CG[1, num];
                 if (num6 < 1000f)
                 {
                     // This pull of gas index 1 goes up to 1000 at full rate and ignores the

@@ -36,7 +36,7 @@ public class Building_co2scrubber : Building
         base.Tick();
         if (this.IsHashIntervalTick(60))
         {
-            roomCo2 = airComp.checkCell(Position, 1);
+            roomCo2 = airComp.CG[1, Map.cellIndices.CellToIndex(Position)];
             if (!this.IsBrokenDown())
             {
                 // Scrubbing runs only above 75, so each check removes exactly 75, clamped at zero.

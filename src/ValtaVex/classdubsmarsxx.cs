@@ -118,8 +118,9 @@ public enum missionStatus
 
 public enum outfitStatus
 {
-    None,
-    Full
+    Empty,
+    Full,
+    noneNeeded
 }
 
 public enum shipConfig

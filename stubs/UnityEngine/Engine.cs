@@ -35,11 +35,30 @@ namespace UnityEngine
     public partial class TextAsset : Object { public string text; }
     public partial class AudioClip : Object { }
 
+    // A bundle here is an XML file: <AssetBundle><asset name="assets/x/y.txt">text</asset>...</AssetBundle>; art loads as blank placeholders.
     public partial class AssetBundle : Object
     {
-        public static AssetBundle LoadFromFile(string path) => null;
-        public string[] GetAllAssetNames() => new string[0];
-        public T LoadAsset<T>(string name) where T : Object => null;
+        public Dictionary<string, string> assets = new Dictionary<string, string>();
+        public static AssetBundle LoadFromFile(string path)
+        {
+            System.Xml.Linq.XElement root;
+            try { root = System.Xml.Linq.XElement.Load(path); }
+            catch (Exception) { return null; }
+            if (root.Name != "AssetBundle") return null;
+            var bundle = new AssetBundle { name = System.IO.Path.GetFileName(path) };
+            foreach (var a in root.Elements("asset")) bundle.assets[a.Attribute("name").Value.ToLower()] = a.Value;
+            return bundle;
+        }
+        public string[] GetAllAssetNames() => new List<string>(assets.Keys).ToArray();
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            if (!assets.TryGetValue(name.ToLower(), out string text)) return null;
+            string ext = System.IO.Path.GetExtension(name).ToLower();
+            Object asset = ext == ".mat" ? new Material { mainTexture = new Texture2D() } : ext == ".shader" ? new Shader() : ext == ".png" || ext == ".psd" || ext == ".jpg" ? new Texture2D()
+                : ext == ".wav" || ext == ".ogg" ? new AudioClip() : new TextAsset { text = text };
+            asset.name = name;
+            return asset as T ?? (typeof(T) == typeof(Object) ? (T)asset : null);
+        }
     }
 
     public static partial class Graphics

@@ -29,7 +29,6 @@ namespace Verse
         public static implicit operator string(TaggedString t) => t.str;
         public static implicit operator TaggedString(string s) => new TaggedString(s);
         public static TaggedString operator +(TaggedString a, string b) => new TaggedString(a.str + b);
-        public static TaggedString operator +(string a, TaggedString b) => new TaggedString(a + b.str);
         public static TaggedString operator +(TaggedString a, TaggedString b) => new TaggedString(a.str + b.str);
         public override string ToString() => str;
     }
@@ -81,11 +80,14 @@ namespace Verse
         public static float Range(float min, float max) => min + (max - min) * Value;
         public static bool Chance(float chance) => Value < chance;
         public static int Int => random.Next();
+        public static float ValueSeeded(int seed) => (float)new System.Random(seed).NextDouble();
     }
 
     public static partial class GenFilePaths
     {
         public static string ConfigFolderPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "host-config");
+        public static string SaveDataFolderPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "host-saves");
+        public static IEnumerable<System.IO.FileInfo> AllSavedGameFiles => System.IO.Directory.Exists(SaveDataFolderPath) ? new System.IO.DirectoryInfo(SaveDataFolderPath).GetFiles("*.rws") : Enumerable.Empty<System.IO.FileInfo>();
     }
 
     public partial class ModContentPack
@@ -96,12 +98,15 @@ namespace Verse
         public List<System.Reflection.Assembly> assemblies = new List<System.Reflection.Assembly>();
         public ModContentPack(string rootDir, string packageId, string name) { RootDir = rootDir; PackageId = packageId; Name = name; }
         public string PackageIdPlayerFacing => PackageId;
+        public bool IsCoreMod => false;
+        public bool IsOfficialMod => false;
     }
 
     public static partial class ModsConfig
     {
         public static HashSet<string> activeModsHashSet = new HashSet<string>();
         public static bool IsActive(string id) => activeModsHashSet.Contains(id.ToLower());
+        public static bool RoyaltyActive => IsActive("ludeon.rimworld.royalty");
     }
 
     public abstract partial class ModSettings : IExposable

@@ -101,7 +101,7 @@ namespace RimWorld
             {
                 if (!typeof(Def).IsAssignableFrom(f.FieldType)) continue;
                 Def def = GenDefDatabase.GetDef(f.FieldType, f.Name, false);
-                if (def == null) Log.Error("Failed to find " + f.FieldType.Name + " named " + f.Name + " for DefOf " + t.Name);
+                if (def == null) Log.Error("Failed to find " + f.FieldType.FullName + " named " + f.Name + " for DefOf " + t.Name);
                 f.SetValue(null, def);
             }
         }

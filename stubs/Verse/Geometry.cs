@@ -107,6 +107,7 @@ namespace Verse
         public bool Contains(IntVec3 c) => c.x >= minX && c.x <= maxX && c.z >= minZ && c.z <= maxZ;
         public CellRect ExpandedBy(int d) => new CellRect(minX - d, minZ - d, Width + 2 * d, Height + 2 * d);
         public CellRect ContractedBy(int d) => ExpandedBy(-d);
+        public IntVec3 ClosestCellTo(IntVec3 c) => new IntVec3(Math.Clamp(c.x, minX, maxX), 0, Math.Clamp(c.z, minZ, maxZ));
         public CellRect ClipInsideMap(Map map) => FromLimits(Math.Max(minX, 0), Math.Max(minZ, 0), Math.Min(maxX, map.Size.x - 1), Math.Min(maxZ, map.Size.z - 1));
         public bool InBounds(Map map) => minX >= 0 && minZ >= 0 && maxX < map.Size.x && maxZ < map.Size.z;
         public IEnumerable<IntVec3> Cells { get { for (int z = minZ; z <= maxZ; z++) for (int x = minX; x <= maxX; x++) yield return new IntVec3(x, 0, z); } }
@@ -136,7 +137,13 @@ namespace Verse
         public static readonly IntVec3[] AdjacentCells = { IntVec3.North, IntVec3.East, IntVec3.South, IntVec3.West, new IntVec3(1, 0, 1), new IntVec3(1, 0, -1), new IntVec3(-1, 0, -1), new IntVec3(-1, 0, 1) };
         public static readonly IntVec3[] AdjacentCellsAndInside = { IntVec3.North, IntVec3.East, IntVec3.South, IntVec3.West, new IntVec3(1, 0, 1), new IntVec3(1, 0, -1), new IntVec3(-1, 0, -1), new IntVec3(-1, 0, 1), IntVec3.Zero };
         public static CellRect OccupiedRect(this Thing t) => OccupiedRect(t.Position, t.Rotation, t.def.size);
-        public static CellRect OccupiedRect(IntVec3 center, Rot4 rot, IntVec2 size)
+        public static IEnumerable<IntVec3> CellsAdjacentCardinal(this Thing t)
+        {
+            CellRect r = t.OccupiedRect();
+            foreach (IntVec3 c in r.ExpandedBy(1).EdgeCells)
+                if ((c.x >= r.minX && c.x <= r.maxX) || (c.z >= r.minZ && c.z <= r.maxZ)) yield return c;
+        }
+        public static CellRect OccupiedRect(this IntVec3 center, Rot4 rot, IntVec2 size)
         {
             int w = rot.IsHorizontal ? size.z : size.x, h = rot.IsHorizontal ? size.x : size.z;
             return new CellRect(center.x - (w - 1) / 2, center.z - (h - 1) / 2, w, h);

@@ -22,7 +22,7 @@ namespace Verse
     public partial class Map : IExposable
     {
         public int uniqueID;
-        public IntVec3 Size;
+        public IntVec3 Size { get => info.Size; set => info.Size = value; }
         public CellIndices cellIndices;
         public List<MapComponent> components = new List<MapComponent>();
         public List<Thing> things = new List<Thing>();
@@ -76,6 +76,7 @@ namespace Verse
         public void MapPreTick() { }
         public void MapPostTick()
         {
+            MapSystemsTick();
             foreach (MapComponent c in components.ToList()) c.MapComponentTick();
         }
 
@@ -127,7 +128,9 @@ namespace Verse
         public int ticksGameInt;
         public int TicksGame => ticksGameInt;
         public int TicksAbs => ticksGameInt;
-        public bool Paused;
+        public TimeSpeed CurTimeSpeed = TimeSpeed.Normal;
+        public TimeSlower slower = new TimeSlower();
+        public bool Paused => CurTimeSpeed == TimeSpeed.Paused;
         public void DoSingleTick()
         {
             ticksGameInt++;
@@ -146,7 +149,16 @@ namespace Verse
                 }
                 map.MapPostTick();
             }
+            Current.Game.World?.WorldTick();
         }
+    }
+
+    public enum TimeSpeed { Paused, Normal, Fast, Superfast, Ultrafast }
+
+    public partial class TimeSlower
+    {
+        public int forceNormalSpeedUntil;
+        public void SignalForceNormalSpeed() => forceNormalSpeedUntil = Find.TickManager.TicksGame + 800;
     }
 
     public enum ProgramState { Entry, MapInitializing, Playing }

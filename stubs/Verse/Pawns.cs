@@ -27,6 +27,8 @@ namespace Verse
         {
             base.Tick();
             if (this.IsHashIntervalTick(150)) needs?.NeedsTrackerTick();
+            jobs?.JobTrackerTick();
+            apparel?.ApparelTrackerTick();
         }
     }
 

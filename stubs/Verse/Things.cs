@@ -106,12 +106,24 @@ namespace Verse
         public virtual IntVec3 Position { get => positionInt; set => positionInt = value; }
         public virtual Rot4 Rotation { get => rotationInt; set => rotationInt = value; }
         public Map Map => mapIndexOrState;
-        public Map MapHeld => Map ?? (ParentHolder as Thing)?.MapHeld;
-        public IntVec3 PositionHeld => Spawned ? Position : (ParentHolder as Thing)?.PositionHeld ?? IntVec3.Invalid;
+        public Map MapHeld => Map ?? HolderThing?.MapHeld;
+        public IntVec3 PositionHeld => Spawned ? Position : HolderThing?.PositionHeld ?? IntVec3.Invalid;
+        Thing HolderThing
+        {
+            get
+            {
+                for (IThingHolder h = ParentHolder; h != null; h = h.ParentHolder)
+                {
+                    if (h is Thing t) return t;
+                    if (h is ThingComp c) return c.parent;
+                }
+                return null;
+            }
+        }
         public bool Spawned => mapIndexOrState != null;
         public bool Destroyed => destroyed;
         public Faction Faction => factionInt;
-        public virtual void SetFaction(Faction f) => factionInt = f;
+        public virtual void SetFaction(Faction newFaction, Pawn recruiter = null) => factionInt = newFaction;
         public virtual IThingHolder ParentHolder => holdingOwner;
         public int HitPoints { get => hitPointsInt; set => hitPointsInt = value; }
         public int MaxHitPoints => 100;
@@ -163,6 +175,10 @@ namespace Verse
     public static partial class GenTicks
     {
         public static int HashOffset(this int i) => Math.Abs(i * 7919) % 100000;
+        public const int TicksPerRealSecond = 60;
+        public static float TicksToSeconds(this int numTicks) => numTicks / 60f;
+        public static int SecondsToTicks(this float numSeconds) => Mathf.RoundToInt(60f * numSeconds);
+        public static string ToStringSecondsFromTicks(this int numTicks) => TicksToSeconds(numTicks).ToString("F1") + " s";
     }
 
     public partial class ThingWithComps : Thing
@@ -209,7 +225,11 @@ namespace Verse
         public override void TickLong() { foreach (ThingComp c in AllComps.ToList()) c.CompTickLong(); }
         public override void Draw() { foreach (ThingComp c in AllComps) c.PostDraw(); }
         public override void DrawExtraSelectionOverlays() { foreach (ThingComp c in AllComps) c.PostDrawExtraSelectionOverlays(); }
-        public void BroadcastCompSignal(string signal) { foreach (ThingComp c in AllComps.ToList()) c.ReceiveCompSignal(signal); }
+        public void BroadcastCompSignal(string signal)
+        {
+            ReceiveCompSignal(signal);
+            foreach (ThingComp c in AllComps.ToList()) c.ReceiveCompSignal(signal);
+        }
         public override IEnumerable<Gizmo> GetGizmos()
         {
             foreach (Gizmo g in base.GetGizmos()) yield return g;
@@ -264,6 +284,7 @@ namespace Verse
             var t = (Thing)Activator.CreateInstance(def.thingClass);
             t.def = def;
             t.thingIDNumber = Find.UniqueIDsManager.GetNextThingID();
+            t.SetStuffDirect(stuff);
             (t as ThingWithComps)?.InitializeComps();
             t.PostMake();
             return t;

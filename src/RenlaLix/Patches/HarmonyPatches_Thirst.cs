@@ -14,7 +14,8 @@ namespace RenlaLix.Patches
 	{
 		static HarmonyPatches_Thirst()
 		{
-			// When the thirst need is off in settings, none of these patches are applied, so
+			RenlaLixMod.harmony.Patch(AccessTools.Method(typeof(Pawn_NeedsTracker), "ShouldHaveNeed", null, null), null, new HarmonyMethod(typeof(HarmonyPatches_Thirst), "ShouldHaveNeedPostfix", null), null, null);
+			// When the thirst need is off in settings, none of the patches below are applied, so
 			// vanilla ingestion, dropping and graphics stay untouched.
 			if (!Settings.ThirstNeed)
             {
@@ -29,6 +30,14 @@ namespace RenlaLix.Patches
 			// after default-priority prefixes on Drop.
 			harmonyMethod.priority = 90;
 			RenlaLixMod.harmony.Patch(AccessTools.Method(typeof(JobGiver_DropUnusedInventory), "Drop", null, null), harmonyMethod, null, null, null);
+		}
+
+		public static void ShouldHaveNeedPostfix(Pawn ___pawn, NeedDef nd, ref bool __result)
+		{
+			if (__result && NeedsUtil.IsHygieneNeed(nd))
+			{
+				__result = NeedsUtil.ShouldHaveNeed(___pawn, nd);
+			}
 		}
 
 		public static bool ExtractInnerGraphicFor_Prefix(Graphic outerGraphic, Thing thing, ref Graphic __result)

@@ -1,0 +1,7 @@
+using RimWorld;
+
+namespace RenlaLix;
+
+public class Building_StallDoor : Building_Door
+{
+}

@@ -1,0 +1,7 @@
+namespace RenlaLix
+{
+    public class CompWaterInlet : CompBaseWell
+    {
+        public float GroundWaterCapacity => Props.GroundWaterCapacity;
+    }
+}

@@ -1,0 +1,8 @@
+using Verse;
+
+namespace RenlaLix
+{
+    public class CompWaterTrader : ThingComp
+    {
+    }
+}

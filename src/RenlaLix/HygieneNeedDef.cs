@@ -1,0 +1,8 @@
+using RimWorld;
+
+namespace RenlaLix;
+
+public class HygieneNeedDef : NeedDef
+{
+    public NeedExemptions Exemptions = new NeedExemptions();
+}

@@ -1,0 +1,10 @@
+using Verse;
+
+namespace RenlaLix;
+
+public class ThingPollutionType
+{
+    public ThingDef def;
+
+    public float toxicity;
+}

@@ -1,0 +1,10 @@
+using Verse;
+
+namespace RenlaLix;
+
+public class WaterExt : DefModExtension
+{
+    public bool SeekForThirst;
+
+    public float water;
+}

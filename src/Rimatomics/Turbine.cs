@@ -1,0 +1,8 @@
+using Verse;
+
+namespace Rimatomics
+{
+    public class Turbine : Building
+    {
+    }
+}

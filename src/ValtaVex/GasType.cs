@@ -1,0 +1,8 @@
+namespace ValtaVex
+{
+    public enum GasType
+    {
+        Oxygen,
+        BlueSmoke = 3
+    }
+}
