@@ -21,6 +21,7 @@ namespace RenlaLix
         public HygienePipeMapComp(Map map) : base(map)
         {
             DBHComps[map.uniqueID] = this;
+            loccachecomp = null;
         }
 
         public override void MapRemoved()

@@ -58,7 +58,7 @@ internal static class Patch_NeedInterval
     {
         var r = c.GetRoom(map);
 
-        if (r != null && r.role == DubDef.IndoorGarden)
+        if (r != null && r.Role == DubDef.IndoorGarden)
         {
             return null;
         }

@@ -8,7 +8,8 @@ namespace ValtaVex
 {
     /// <summary>
     /// Gas per cell, CG[gas, cell], on a 0..1000 scale where 1000 is breathable air; checkCell gives
-    /// the same value as a 0..1 fraction. Rooms mix their air, outdoor rooms take the planet's air.
+    /// the same value as a 0..1 fraction. Rooms mix their air, outdoor rooms take the planet's air
+    /// and cells outside any room (walls) hold none.
     /// </summary>
     public class MapComponent_Air : MapComponent
     {
@@ -117,6 +118,13 @@ namespace ValtaVex
             foreach (IntVec3 c in map.AllCells)
             {
                 Room room = c.GetRoom(map);
+                if (room == null)
+                {
+                    for (int g = 0; g < outdoor.Length; g++)
+                    {
+                        CG[g, map.cellIndices.CellToIndex(c)] = 0f;
+                    }
+                }
                 if (room == null || !done.Add(room))
                 {
                     continue;

@@ -88,7 +88,7 @@ namespace RimWorld
 
     public static partial class JoyUtility
     {
-        public static bool EnjoyableOutsideNow(Pawn pawn) => pawn.Map.mapTemperature.OutdoorTemp > -20f && pawn.Map.weatherManager.curWeather.rainRate < 0.25f;
+        public static bool EnjoyableOutsideNow(Pawn pawn) => pawn.Map.mapTemperature.OutdoorTemp > -20f && (pawn.Map.weatherManager.curWeather?.rainRate ?? 0f) < 0.25f;
         public static bool LordPreventsGettingJoy(Pawn pawn) => pawn.GetLord() != null;
         public static void JoyTickCheckEnd(Pawn pawn, JoyTickFullJoyAction fullJoyAction = JoyTickFullJoyAction.EndJob, float extraJoyGainFactor = 1f, Building joySource = null)
         {

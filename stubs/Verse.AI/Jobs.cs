@@ -107,6 +107,7 @@ namespace Verse.AI
         public void AddFinishAction(Action newAct) => globalFinishActions.Add(newAct);
         public void AddEndCondition(Func<JobCondition> newEndCondition) => globalFailConditions.Add(newEndCondition);
         public void AddFailCondition(Func<bool> newFailCondition) => globalFailConditions.Add(() => newFailCondition() ? JobCondition.Incompletable : JobCondition.Ongoing);
+        public Toil finishingToil;
         public void SetupToils()
         {
             foreach (Toil t in MakeNewToils()) { t.actor = pawn; toils.Add(t); }
@@ -114,6 +115,7 @@ namespace Verse.AI
         public void ReadyForNextToil()
         {
             if (ended) return;
+            finishingToil = CurToil;
             if (CurToil != null) foreach (Action a in CurToil.finishActions?.ToList() ?? new List<Action>()) { a(); if (ended) return; }
             curToilIndex++;
             if (curToilIndex >= toils.Count) { EndJobWith(JobCondition.Succeeded); return; }
@@ -157,7 +159,7 @@ namespace Verse.AI
         public void Cleanup(JobCondition condition)
         {
             ended = true;
-            foreach (Action a in (CurToil?.finishActions ?? new List<Action>()).Concat(globalFinishActions).ToList()) a();
+            foreach (Action a in (CurToil != finishingToil ? CurToil?.finishActions ?? new List<Action>() : new List<Action>()).Concat(globalFinishActions).ToList()) a();
         }
     }
 
