@@ -19,7 +19,7 @@ namespace RenlaLix
 
         public int ModeFactor => Props.ShouldUsePowerModes ? PowerMode : 1;
 
-        public virtual bool WorkingNow => parent.WantsToBeOn() && (powerComp == null || powerComp.PowerOn) && (fuelComp == null || fuelComp.HasFuel) && !parent.IsBrokenDown();
+        public bool WorkingNow => parent.WantsToBeOn() && (powerComp == null || powerComp.PowerOn) && (fuelComp == null || fuelComp.HasFuel) && !parent.IsBrokenDown();
 
         /// <summary>
         /// A thermostat-controlled boiler runs only while the net's thermostats or hot water tanks

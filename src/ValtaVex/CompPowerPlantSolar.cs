@@ -12,9 +12,10 @@ namespace ValtaVex
         public override void CompTick()
         {
             base.CompTick();
-            if (parent.IsHashIntervalTick(250))
+            var weather = parent.Map.weatherManager.curWeather;
+            if (parent.IsHashIntervalTick(250) && (weather == DubDef.DustStorm || weather == DubDef.MajorDustStorm) && !parent.Position.Roofed(parent.Map))
             {
-                dirtTracker = Mathf.Min(1f, dirtTracker + DubUtils.DustComp(parent.Map).DustGrid.ValueAtFloat(parent.Position) * 0.0001f);
+                dirtTracker = Mathf.Min(1f, dirtTracker + 0.005f);
             }
         }
 

@@ -167,7 +167,7 @@ namespace RimWorld
     public partial class Apparel : ThingWithComps
     {
         public Pawn wearerInt;
-        public Pawn Wearer => wearerInt;
+        public Pawn Wearer => wearerInt ?? (holdingOwner as Pawn_ApparelTracker)?.pawn;
         public virtual IEnumerable<Gizmo> GetWornGizmos() { yield break; }
     }
 
@@ -214,6 +214,7 @@ namespace RimWorld
         public static void CreateInitialComponents(Pawn pawn)
         {
             pawn.jobs = new Pawn_JobTracker(pawn);
+            pawn.drawer = new Pawn_DrawTracker(pawn);
             pawn.pather = new Pawn_PathFollower(pawn);
             pawn.mindState = new Pawn_MindState(pawn);
             pawn.health = new Pawn_HealthTracker(pawn);

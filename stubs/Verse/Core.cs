@@ -98,15 +98,16 @@ namespace Verse
         public List<System.Reflection.Assembly> assemblies = new List<System.Reflection.Assembly>();
         public ModContentPack(string rootDir, string packageId, string name) { RootDir = rootDir; PackageId = packageId; Name = name; }
         public string PackageIdPlayerFacing => PackageId;
-        public bool IsCoreMod => false;
-        public bool IsOfficialMod => false;
+        public const string CoreModPackageId = "host.core";
+        public bool IsCoreMod => PackageId == CoreModPackageId;
+        public bool IsOfficialMod => PackageId.StartsWith(CoreModPackageId);
     }
 
     public static partial class ModsConfig
     {
         public static HashSet<string> activeModsHashSet = new HashSet<string>();
         public static bool IsActive(string id) => activeModsHashSet.Contains(id.ToLower());
-        public static bool RoyaltyActive => IsActive("ludeon.rimworld.royalty");
+        public static bool RoyaltyActive => IsActive(ModContentPack.CoreModPackageId + ".royalty");
     }
 
     public abstract partial class ModSettings : IExposable

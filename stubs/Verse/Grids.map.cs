@@ -250,8 +250,8 @@ namespace Verse
                 case ThingRequestGroup.Everything: return true;
                 case ThingRequestGroup.Pawn: return def.category == ThingCategory.Pawn;
                 case ThingRequestGroup.BuildingArtificial: return def.category == ThingCategory.Building && !def.IsFrame;
-                case ThingRequestGroup.FoodSource: return typeof(Building_NutrientPasteDispenser).IsAssignableFrom(def.thingClass) || def.category == ThingCategory.Plant;
-                case ThingRequestGroup.FoodSourceNotPlantOrTree: return typeof(Building_NutrientPasteDispenser).IsAssignableFrom(def.thingClass);
+                case ThingRequestGroup.FoodSource: return typeof(Building_NutrientPasteDispenser).IsAssignableFrom(def.thingClass) || def.IsNutritionGivingIngestible || def.category == ThingCategory.Plant;
+                case ThingRequestGroup.FoodSourceNotPlantOrTree: return typeof(Building_NutrientPasteDispenser).IsAssignableFrom(def.thingClass) || def.IsNutritionGivingIngestible && def.category != ThingCategory.Plant;
                 case ThingRequestGroup.HaulableEver: return def.EverHaulable;
                 case ThingRequestGroup.Plant: return def.category == ThingCategory.Plant;
                 default: return false;
