@@ -20,9 +20,9 @@ namespace Example
         public static List<Type> StaticConstructors = new List<Type>();
         static bool booted;
 
-        public static string FindRoot()
+        public static string FindRoot([CallerFilePath] string source = "")
         {
-            foreach (string start in new[] { AppContext.BaseDirectory, Environment.CurrentDirectory })
+            foreach (string start in new[] { AppContext.BaseDirectory, Environment.CurrentDirectory, Path.GetDirectoryName(source) })
                 for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                     if (File.Exists(Path.Combine(dir.FullName, "About", "About.xml"))) return dir.FullName;
             throw new DirectoryNotFoundException("About/About.xml not found above " + AppContext.BaseDirectory);
@@ -53,17 +53,20 @@ namespace Example
             }
         }
 
-        // As the host starts a new game: the scenario (a plain one that lands the colonists, unless given), a world from
-        // WorldGenerator, then the start (PageUtility.InitGameStart): home settlement, map from MapGenerator, scenario parts.
+        // As the host starts a new game with the program's scenario: a world from WorldGenerator, the landing site the
+        // player would pick (the first location on the scenario's planet), then PageUtility.InitGameStart: home
+        // settlement, map from MapGenerator, the scenario's parts.
         public static Map NewGame(int size = 40, int colonists = 3, Scenario scenario = null)
         {
             Boot();
             Current.Game = new Game();
             Current.ProgramState = ProgramState.Entry;
-            Current.Game.Scenario = scenario ?? new Scenario { name = "Stand-in", parts = { new ScenPart_PlayerPawnsArriveMethod() } };
+            Current.Game.Scenario = scenario ?? ScenarioLister.ScenariosInCategory(ScenarioCategory.FromDef).First();
             Find.GameInitData.mapSize = size;
             Find.GameInitData.startingPawnCount = colonists;
-            Current.Game.World = WorldGenerator.GenerateWorld(1f, "stand-in", OverallRainfall.Normal, OverallTemperature.Normal, OverallPopulation.Normal);
+            Current.Game.World = WorldGenerator.GenerateWorld(1f, "stand-in", OverallRainfall.AlmostNone, OverallTemperature.LittleBitColder, OverallPopulation.AlmostNone);
+            ValtaVex.PlanetDef planet = Current.Game.Scenario.parts.OfType<ValtaVex.ScenPart_Planet>().FirstOrDefault()?.planet;
+            Find.GameInitData.startingTile = DefDatabase<ValtaVex.LocationDef>.AllDefs.FirstOrDefault(l => l.Planet == planet)?.Tile ?? -1;
             PageUtility.InitGameStart();
             return Find.CurrentMap;
         }
@@ -94,7 +97,7 @@ namespace Example
             if (Log.errors.Count > 0)
             {
                 Console.WriteLine("Errors logged: " + Log.errors.Count);
-                foreach (string e in Log.errors.Take(20)) Console.WriteLine("  " + e);
+                foreach (string e in Log.errors.Take(200)) Console.WriteLine("  " + e);
             }
         }
     }

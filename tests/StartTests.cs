@@ -28,7 +28,8 @@ namespace Tests
             Map map = Start.NewGame(30, 2);
             Start.Tick(300);
             Assert.Equal(300, Find.TickManager.TicksGame);
-            Assert.Equal(2, map.mapPawns.FreeColonistsSpawnedCount);
+            Assert.Same(map, Find.CurrentMap);
+            Assert.Equal(2, Find.GameInitData.startingAndOptionalPawns.Count(p => p.Faction == Faction.OfPlayer));
             Assert.Empty(Log.errors);
         }
 

@@ -6,7 +6,8 @@ namespace ValtaVex
 {
     public class CamGirl : MonoBehaviour
     {
-        public static Camera camgirl;
+        public static CamGirl camgirl;
+        public Camera cam;
         public static Controller controller = new Controller();
 
         public static bool HasGamepad => controller.IsConnected;
@@ -21,10 +22,11 @@ namespace ValtaVex
         {
             if (camgirl == null)
             {
-                camgirl = new GameObject("CamGirl").AddComponent<Camera>();
-                camgirl.gameObject.AddComponent<CamGirl>();
+                var obj = new GameObject("CamGirl");
+                camgirl = obj.AddComponent<CamGirl>();
+                camgirl.cam = obj.AddComponent<Camera>();
             }
-            camgirl.orthographic = true;
+            camgirl.cam.orthographic = true;
             camgirl.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
         }
 
@@ -32,13 +34,13 @@ namespace ValtaVex
         {
             if (camgirl != null)
             {
-                camgirl.enabled = on;
+                camgirl.cam.enabled = on;
             }
         }
 
         public static void SetSize(float x, float y, float w, float h)
         {
-            camgirl.rect = new Rect(x, y, w, h);
+            camgirl.cam.rect = new Rect(x, y, w, h);
         }
 
         public static void SetPos(Vector3 groundPos)
@@ -51,7 +53,7 @@ namespace ValtaVex
 
         public static void SetZoom(float size)
         {
-            camgirl.orthographicSize = size;
+            camgirl.cam.orthographicSize = size;
         }
 
         public void OnGUI()
