@@ -25,6 +25,22 @@ namespace Tests
             return Start.NewGame(30, colonists);
         }
 
+        // A starting colonist of the program's kind, spawned at the cell as the scenario would land one.
+        public static Pawn Colonist(Map map, IntVec3 cell)
+        {
+            Pawn p = RimWorld.StartingPawnUtility.NewGeneratedStartingPawn();
+            GenSpawn.Spawn(p, cell, map);
+            return p;
+        }
+
+        public static Thing Spawn(string defName, Map map, IntVec3 cell, Rot4 rot = default)
+        {
+            ThingDef def = DefDatabase<ThingDef>.GetNamed(defName);
+            Thing t = ThingMaker.MakeThing(def);
+            if (t.def.CanHaveFaction) t.SetFaction(RimWorld.Faction.OfPlayer);
+            return GenSpawn.Spawn(t, cell, map, rot);
+        }
+
         // Draws the window's contents once, then clicks the control drawn with this label and draws again.
         public static void Click(System.Action<Rect> draw, string label)
         {
