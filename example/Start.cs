@@ -92,6 +92,9 @@ namespace Example
             Console.WriteLine("New game: map " + map.uniqueID + " " + map.Size.x + "x" + map.Size.z + ", " + map.components.Count + " map components, " + map.mapPawns.FreeColonistsSpawnedCount + " colonists");
             Tick(ticks);
             Console.WriteLine("Ticked " + Find.TickManager.TicksGame + " ticks");
+            foreach (ValtaVex.ShipData ship in Find.World.GetComponent<ValtaVex.WorldComp_Fleet>().Ships)
+                Console.WriteLine("  Ship " + ship.shipName + ": " + ship.missionState);
+            Console.WriteLine("  Things on the map: " + map.listerThings.AllThings.Count);
             foreach (Pawn p in map.mapPawns.AllPawns)
                 Console.WriteLine("  " + p.LabelCap + " at " + p.Position + ": " + string.Join(", ", p.needs.AllNeeds.Select(n => n.def.defName + " " + n.CurLevelPercentage.ToStringPercent())));
             if (Log.errors.Count > 0)
