@@ -15,7 +15,10 @@ namespace Tests
         {
             GenFilePaths.ConfigFolderPath = Path.Combine(Path.GetTempPath(), "program-tests-" + System.Guid.NewGuid().ToString("N"));
             Start.Boot();
+            BootErrors = Log.errors.ToList();
         }
+
+        public static System.Collections.Generic.List<string> BootErrors;
 
         public static void Boot() { }
 

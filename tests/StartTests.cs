@@ -25,6 +25,8 @@ namespace Tests
             Assert.Contains(Harmony.GetAllPatchedMethods(), m => m.Name == "Get" && m.DeclaringType == typeof(ModContentHolder<UnityEngine.Texture2D>));
             Assert.All(Harmony.GetAllPatchedMethods(), m => Assert.Single(Harmony.GetPatchInfo(m).Owners.Distinct()));
             Assert.Contains(typeof(RenlaLix.GraphicsCache), Start.StaticConstructors);
+            Assert.Empty(Host.BootErrors);
+            Log.errors.Clear();
             Map map = Start.NewGame(30, 2);
             Start.Tick(300);
             Assert.Equal(300, Find.TickManager.TicksGame);

@@ -95,7 +95,7 @@ public class Need_BodyMass : Need_Seeker
 
 	public override void SetInitialLevel()
 	{
-		CurLevel = Rand.Range(0.4f, 6f);
+		CurLevel = Rand.Range(0.4f, 0.6f);
 	}
 
 	public override void NeedInterval()

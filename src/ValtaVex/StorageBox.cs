@@ -89,7 +89,7 @@ public class StorageBox : ThingWithComps, IFoodDispenser
             {
                 void Ingest()
                 {
-                    Job job = new Job(JobDefOf.Ingest, this);
+                    Job job = new Job(JobDefOf.Ingest, this) { count = 1 };
                     selPawn.jobs.TryTakeOrderedJob(job);
                 }
 

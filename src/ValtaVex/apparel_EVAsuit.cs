@@ -212,11 +212,11 @@ public class Apparel_EVAsuit : Apparel
                     nutrients = Mathf.Clamp01(nutrients - 0.2f);
                 }
 
-                // Bladder relief empties the need and fills MAG by 0.25, so it fires at most four
-                // times before MAG reaches 1.
+                // Bladder relief fills the need (1 is relieved) and MAG by 0.25, so it fires at most
+                // four times before MAG reaches 1.
                 if (Wearer.needs.TryGetNeed<Need_Bladder>().CurLevel < 0.5f && MAG < 1f)
                 {
-                    Wearer.needs.TryGetNeed<Need_Bladder>().CurLevel = 0f;
+                    Wearer.needs.TryGetNeed<Need_Bladder>().CurLevel = 1f;
                     MAG += 0.25f;
                 }
             }

@@ -209,7 +209,12 @@ namespace RimWorld
         public override string GetReport() => usingNutrientPasteDispenser ? job.def.reportString.Replace("TargetA", ThingDefOf.MealNutrientPaste.label) : base.GetReport();
         public override IEnumerable<Toil> MakeNewToils()
         {
-            if (!pawn.inventory.Contains(IngestibleSource))
+            if (usingNutrientPasteDispenser)
+            {
+                yield return Toils_Goto.GotoThing(TargetIndex.A, PathEndMode.InteractionCell).FailOnDespawnedNullOrForbidden(TargetIndex.A);
+                yield return Toils_Ingest.TakeMealFromDispenser(TargetIndex.A, pawn);
+            }
+            else if (!pawn.inventory.Contains(IngestibleSource))
             {
                 yield return Toils_Goto.GotoThing(TargetIndex.A, PathEndMode.ClosestTouch).FailOnDespawnedNullOrForbidden(TargetIndex.A);
                 yield return Toils_Ingest.PickupIngestible(TargetIndex.A, pawn);

@@ -304,7 +304,8 @@ namespace Verse.AI
             LocalTargetInfo t = f.GetActor().jobs.curJob.GetTarget(ind);
             return !t.IsValid || t.HasThing && (t.Thing.Destroyed || t.Thing.IsForbidden(f.GetActor()));
         });
-        public static T FailOnCannotTouch<T>(this T f, TargetIndex ind, PathEndMode peMode) where T : IJobEndable => f.FailOn(() => !f.GetActor().CanReach(f.GetActor().jobs.curJob.GetTarget(ind), peMode, Danger.Deadly));
+        public static T FailOnCannotTouch<T>(this T f, TargetIndex ind, PathEndMode peMode) where T : IJobEndable => f.FailOn(() =>
+            f.GetActor().jobs.curJob.GetTarget(ind) is var t && !(t.HasThing && t.Thing == f.GetActor().carryTracker?.CarriedThing) && !f.GetActor().CanReach(t, peMode, Danger.Deadly));
         public static T FailOnBurningImmobile<T>(this T f, TargetIndex ind) where T : IJobEndable => f.FailOn(() => f.GetActor().jobs.curJob.GetTarget(ind).Cell.GetThingList(f.GetActor().Map).Any(t => t is Fire));
         public static T FailOnSomeonePhysicallyInteracting<T>(this T f, TargetIndex ind) where T : IJobEndable => f.FailOn(() =>
         {

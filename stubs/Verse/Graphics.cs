@@ -24,7 +24,7 @@ namespace Verse
         public virtual Material MatSingle => mat;
         public virtual void Init(string path, Vector2 drawSize, Color color) { this.path = path; this.drawSize = drawSize; this.color = color; }
         public virtual void Draw(Vector3 loc, Rot4 rot, Thing thing, float extraRotation = 0f) { }
-        public virtual void Print(SectionLayer layer, Thing thing, float extraRotation) { }
+        public virtual void Print(SectionLayer layer, Thing thing, float extraRotation) => Printer_Plane.PrintPlane(layer, thing.TrueCenter(), drawSize, MatSingle, extraRotation);
         public virtual Graphic GetColoredVersion(Shader newShader, Color newColor, Color newColorTwo) => this;
     }
 
@@ -60,6 +60,7 @@ namespace Verse
     {
         public static T Get(string itemPath, bool reportFailure = true)
         {
+            if (itemPath != null) foreach (ModContentPack pack in System.Linq.Enumerable.Distinct(System.Linq.Enumerable.Select(LoadedModManager.runningModClasses, m => m.Content))) if (new ModContentHolder<T>(pack).Get(itemPath) is T found) return found;
             if (typeof(T) == typeof(Texture2D)) return new Texture2D { name = itemPath } as T;
             if (typeof(T) == typeof(AudioClip)) return new AudioClip { name = itemPath } as T;
             return Activator.CreateInstance<T>();

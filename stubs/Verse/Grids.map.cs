@@ -175,7 +175,7 @@ namespace Verse
     {
         public Map map;
         public WeatherDef curWeather, lastWeather;
-        public WeatherManager(Map map) { this.map = map; }
+        public WeatherManager(Map map) { this.map = map; curWeather = DefDatabase<WeatherDef>.GetNamedSilentFail("Clear"); }
         public void TransitionTo(WeatherDef newWeather) { lastWeather = curWeather; curWeather = newWeather; }
     }
 

@@ -16,7 +16,7 @@ namespace Verse
         public static List<GenStep> GenStepsInOrder = new List<GenStep> { new GenStep_ElevationFertility(), new GenStep_RocksFromGrid(), new GenStep_Terrain(), new GenStep_Animals() };
         public static MapGenFloatGrid Elevation => FloatGridNamed("Elevation");
         public static MapGenFloatGrid Fertility => FloatGridNamed("Fertility");
-        public static MapGenFloatGrid FloatGridNamed(string name) => data.TryGetValue(name, out MapGenFloatGrid g) ? g : data[name] = new MapGenFloatGrid(mapBeingGenerated);
+        public static MapGenFloatGrid FloatGridNamed(string name) => data.TryGetValue(name, out MapGenFloatGrid g) && g.map == mapBeingGenerated ? g : data[name] = new MapGenFloatGrid(mapBeingGenerated);
         public static Map GenerateMap(IntVec3 mapSize, MapParent parent)
         {
             var map = new Map(Find.UniqueIDsManager.GetNextMapID(), mapSize);

@@ -148,6 +148,7 @@ namespace Verse
         {
             if (destroyed) return;
             if (Spawned) DeSpawn(mode);
+            holdingOwner?.GetDirectlyHeldThings()?.Remove(this);
             destroyed = true;
             PostDestroy(mode);
         }
@@ -187,6 +188,7 @@ namespace Verse
         public List<ThingComp> AllComps => comps ?? (comps = new List<ThingComp>());
         public T GetComp<T>() where T : ThingComp => comps?.OfType<T>().FirstOrDefault();
         public IEnumerable<T> GetComps<T>() where T : ThingComp => comps?.OfType<T>() ?? Enumerable.Empty<T>();
+        public override string Label => AllComps.Aggregate(base.Label, (label, c) => c.TransformLabel(label));
         public void InitializeComps()
         {
             comps = new List<ThingComp>();
