@@ -59,6 +59,9 @@ namespace Example
         public static Map NewGame(int size = 40, int colonists = 3, Scenario scenario = null)
         {
             Boot();
+            Rand.Seed = 42;
+            Find.Selector.ClearSelection();
+            Find.WindowStack.windows.Clear();
             Current.Game = new Game();
             Current.ProgramState = ProgramState.Entry;
             Current.Game.Scenario = scenario ?? ScenarioLister.ScenariosInCategory(ScenarioCategory.FromDef).First();

@@ -5,15 +5,11 @@ using ValtaVex;
 using Verse;
 using Verse.AI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
     public class HazardTests
     {
-        readonly ITestOutputHelper o;
-        public HazardTests(ITestOutputHelper o) { this.o = o; }
-
         static bool Fire(string incident, Map map, bool forced = false) =>
             DefDatabase<IncidentDef>.GetNamed(incident).Worker.TryExecute(new IncidentParms { target = map, forced = forced });
 
@@ -31,6 +27,13 @@ namespace Tests
             Example.Start.Tick(1);
             tank.compound[gas] = tank.capacity[gas] = amount;
             return outlet;
+        }
+
+        static Pawn Scheduled(Map map, TimeAssignmentDef block)
+        {
+            Pawn pawn = Host.Colonist(map, new IntVec3(10, 0, 10));
+            for (int h = 0; h < 24; h++) pawn.timetable.SetAssignment(h, block);
+            return pawn;
         }
 
         static WorldObject_DustStorm Storm() => Find.WorldObjects.worldObjects.OfType<WorldObject_DustStorm>().LastOrDefault();
@@ -80,9 +83,7 @@ namespace Tests
             Assert.True(Fire("DustDevils", map));
             var devils = map.listerThings.AllThings.OfType<DustDevil>().ToList();
             Assert.InRange(devils.Count, 2, 3);
-            IntVec3 start = devils[0].Position;
             Example.Start.Tick(40);
-            o.WriteLine("start " + start + " now " + devils[0].Position + " dust " + dust.ValueAt(start) + " zero " + dust.Grid.Count(v => v == 0));
             Assert.Equal(0, dust.ValueAt(devils[0].Position));
             Example.Start.Tick(700);
             Assert.All(devils, d => Assert.True(d.Destroyed));
@@ -226,12 +227,6 @@ namespace Tests
             des.DesignateSingleCell(map.Center);
             Assert.Equal(new[] { 40, 26, 2 }, new[] { "PolymerTile", "Wall", "Airlock" }.Select(n => map.listerThings.AllThings.OfType<Blueprint>().Count(b => b.def.entityDefToBuild.defName == n)));
         }
-            static Pawn Scheduled(Map map, TimeAssignmentDef block)
-        {
-            Pawn pawn = Host.Colonist(map, new IntVec3(10, 0, 10));
-            for (int h = 0; h < 24; h++) pawn.timetable.SetAssignment(h, block);
-            return pawn;
-        }
 
         [Fact]
         public void V21_SchedulePrioritiesFollowFitnessAndEvaBlocks()
@@ -300,7 +295,6 @@ namespace Tests
             Assert.Single(StatDefOf.Mass.parts.OfType<CargoMassStat>());
             var box = (StorageBox)Host.Spawn("Crate_Steel", map, new IntVec3(8, 0, 8));
             float contents = box.cargo.GetDirectlyHeldThings().Sum(t => t.GetStatValue(StatDefOf.Mass) * t.stackCount);
-            o.WriteLine("contents " + contents + " mass " + box.GetStatValue(StatDefOf.Mass));
             Assert.True(contents > 0f);
             Assert.Equal(box.def.GetStatValueAbstract(StatDefOf.Mass) + contents, box.GetStatValue(StatDefOf.Mass), 2);
         }

@@ -177,6 +177,7 @@ namespace Tests
         public void H16_FullBladderIsRelievedOutsideAndMessesAreCleaned()
         {
             Map map = Host.NewMap();
+            RenlaLixMod.Settings.PrivacyChecks = true;
             Pawn p = Colonist(map, 3, 3);
             Pawn watcher = Colonist(map, 5, 3);
             p.needs.TryGetNeed<Need_Bladder>().CurLevel = 0.1f;
@@ -293,7 +294,9 @@ namespace Tests
             Action<string> pick = label =>
             {
                 des.ProcessInput(null);
-                Find.WindowStack.Windows.OfType<FloatMenu>().Last().options.First(o => o.Label == label).action();
+                FloatMenu menu = Find.WindowStack.Windows.OfType<FloatMenu>().Last();
+                Find.WindowStack.TryRemove(menu);
+                menu.options.First(o => o.Label == label).action();
                 Assert.Same(des, Find.DesignatorManager.SelectedDesignator);
             };
             pick("AddFertilizerArea");

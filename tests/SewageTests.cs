@@ -280,13 +280,15 @@ namespace Tests
             Assert.Contains(comp, manager.blockableComps);
             Pawn pawn = Host.Colonist(map, At(3, 0));
             Assert.Null(Work("DBHFixBlockage", pawn, 1));
-            Rand.Seed = 7;
             MapComponent_Hygiene hygiene = RenlaLix.DubUtils.Hygiene(map);
+            // The host's map-component tick at each 1000th tick, without running the rest of the map between them.
+            Rand.PushState(7);
             for (int i = 0; i < 3000 && !comp.blocked; i++)
             {
                 Find.TickManager.ticksGameInt += 1000 - Find.TickManager.TicksGame % 1000;
                 hygiene.MapComponentTick();
             }
+            Rand.PopState();
             Assert.True(comp.blocked);
             Assert.Contains(toilet, manager.blockedThings);
             toilet.DeSpawn();

@@ -53,15 +53,17 @@ namespace Tests
             Assert.Equal(!cooling, read.CoolingEfficiency);
             Assert.Equal(Start.Content.PackageId + " v1.0.14", read.LastVersion);
 
-            RenlaLix.Settings hygiene = RenlaLix.RenlaLixMod.Settings;
-            hygiene.DrinkCount = 5;
-            hygiene.PrivacyChecks = false;
+            ElveRiaMod.Settings.CoolingEfficiency = cooling;
+            ElveRiaMod.Settings.ModOptionDefValues["PipeVisibility"] = pipes.defaultSetting;
+
+            var hygiene = new RenlaLix.Settings { Mod = RenlaLix.RenlaLixMod.Settings.Mod, DrinkCount = 5, PrivacyChecks = false };
             hygiene.BladderRace.Add("Alien");
             hygiene.Write();
             var back = LoadedModManager.ReadModSettings<RenlaLix.Settings>(Start.Content.PackageId, nameof(RenlaLix.RenlaLixMod));
             Assert.Equal(5, back.DrinkCount);
             Assert.False(back.PrivacyChecks);
             Assert.Equal(new[] { "Alien" }, back.BladderRace);
+            RenlaLix.RenlaLixMod.Settings.Write();
         }
 
         [Fact]
