@@ -51,13 +51,13 @@ namespace Tests
             var storm = Storm();
             Assert.True(storm.big);
             storm.period = 10;
-            System.Array.Clear(dust.Grid);
+            System.Array.Fill(dust.Grid, 50f);
             Example.Start.Tick(10);
             Assert.Same(DubDef.MajorDustStorm, map.weatherManager.curWeather);
             Assert.DoesNotContain(storm, Find.WorldObjects.worldObjects);
             Example.Start.Tick(1000);
-            Assert.Equal(0, dust.ValueAt(roofed));
-            Assert.True(dust.Grid.Count(v => v > 0) > 20);
+            Assert.Equal(50, dust.ValueAt(roofed));
+            Assert.True(dust.Grid.Count(v => v != 50f) > 800);
             Assert.True(solar.dirtTracker > 0);
             map.skyManager.curSkyGlowInt = 1f;
             float dirty = solar.DesiredPowerOutput;
