@@ -380,6 +380,12 @@ namespace Tests
             Job job = node.TryIssueJobPackage(pawn, default).job;
             Assert.Equal("TendSelf", job.def.defName);
             Assert.Same(bed, job.targetA.Thing);
+            pawn.jobs.StartJob(job);
+            Example.Start.Tick(601);
+            Assert.True(pawn.Position.AdjacentTo8WayOrInside(bed.Position));
+            Assert.Equal(JobCondition.Succeeded, pawn.jobs.lastJobEndCondition);
+            Assert.False(node.TryIssueJobPackage(pawn, default).IsValid);
+            pawn.health.AddHediff(HediffMaker.MakeHediff(DefDatabase<HediffDef>.GetNamed("Heatstroke"), pawn));
             pawn.apparel.Wear((Apparel)ThingMaker.MakeThing(ThingDef.Named("Apparel_EVAsuit")));
             Assert.False(node.TryIssueJobPackage(pawn, default).IsValid);
         }

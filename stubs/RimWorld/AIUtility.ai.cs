@@ -45,7 +45,7 @@ namespace RimWorld
     public static partial class HealthAIUtility
     {
         public static bool ShouldSeekMedicalRest(Pawn pawn) => pawn.Downed || pawn.health.hediffSet.hediffs.Any(h => h.Visible);
-        public static bool ShouldBeTendedNowByPlayer(Pawn pawn) => pawn.Faction == Faction.OfPlayerSilentFail && ShouldSeekMedicalRest(pawn);
+        public static bool ShouldBeTendedNowByPlayer(Pawn pawn) => pawn.Faction == Faction.OfPlayerSilentFail && (pawn.Downed || pawn.health.hediffSet.hediffs.Any(h => h.Visible && !h.tended));
         public static Thing FindBestMedicine(Pawn healer, Pawn patient) =>
             GenClosest.ClosestThingReachable(patient.Position, patient.Map, ThingRequest.ForGroup(ThingRequestGroup.Everything), PathEndMode.ClosestTouch, TraverseParms.For(healer), 9999f, t => t is Medicine && !t.IsForbidden(healer) && healer.CanReserve(t));
     }

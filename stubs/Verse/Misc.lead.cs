@@ -1,5 +1,7 @@
 // Stand-in for the game host (Verse): only what this program calls.
 using System.Collections.Generic;
+using System.Linq;
+using Verse.AI;
 using RimWorld;
 using UnityEngine;
 
@@ -16,6 +18,11 @@ namespace Verse
     }
 
     public partial class SongDef : Def { }
+
+    public partial class Hediff
+    {
+        public bool tended;
+    }
 
     public abstract partial class Designator
     {
@@ -50,6 +57,23 @@ namespace RimWorld
     using Verse;
 
     public partial class TaleDef : Def { }
+
+    public partial class JobDriver_TendPatient : JobDriver
+    {
+        public Pawn Deliveree => job.targetA.Thing as Pawn ?? pawn;
+        public override bool TryMakePreToilReservations(bool errorOnFailed) => true;
+        public override IEnumerable<Toil> MakeNewToils()
+        {
+            yield return Toils_Goto.GotoThing(TargetIndex.A, PathEndMode.OnCell);
+            Toil tend = Toils_General.Wait(600);
+            tend.AddFinishAction(() =>
+            {
+                foreach (Hediff h in Deliveree.health.hediffSet.hediffs.Where(h => h.Visible)) h.tended = true;
+                (job.targetB.Thing as Medicine)?.SplitOff(1).Destroy();
+            });
+            yield return tend;
+        }
+    }
 
     [DefOf] public static partial class TaleDefOf { public static TaleDef Vomited; }
 
