@@ -114,10 +114,12 @@ namespace Tests
             Assert.True(Comp<CompStorageTank>(co2).Gas(1) > 0f);
 
             Thing o2 = Tank(map, C(20, 6));
+            var water = Comp<RenlaLix.CompWaterStorage>(Host.Spawn("WaterTank", map, C(21, 7)));
+            water.WaterStorage = 10f;
             var ogs = Powered((Building_OGS)Host.Spawn("OGS", map, C(21, 6)));
-            ogs.h2oBuffer = 10f;
-            Tick(60);
-            Assert.Equal(8f, ogs.h2oBuffer);
+            Tick(120);
+            Assert.Equal(8f, water.WaterStorage);
+            Assert.Equal(0f, ogs.h2oBuffer);
             Assert.Equal(10f, Comp<CompStorageTank>(o2).Gas(0));
         }
 
