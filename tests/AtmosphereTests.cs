@@ -94,10 +94,13 @@ namespace Tests
 
             Powered(Host.Spawn("CO2Scrubber", map, C(7, 7)));
             Powered(Host.Spawn("WRS", map, C(7, 3)));
+            Host.Spawn("DBH_SewagePipe", map, C(8, 3));
+            var recovered = Comp<RenlaLix.CompWaterStorage>(Host.Spawn("WaterTank", map, C(9, 3)));
             foreach (IntVec3 c in hab) { SetAir(map, c, 300f, 1); SetAir(map, c, 500f, 7); }
             Tick(300);
             Assert.InRange(RoomAir(map, C(6, 6), 1), 0.2f, 0.29f);
             Assert.InRange(RoomAir(map, C(6, 6), 7), 0.49f, 0.499f);
+            Assert.True(recovered.WaterStorage > 0f);
 
             Room(map, 8, 2, 12, 8);
             Host.Spawn("AirVent", map, C(8, 5), Rot4.East);
