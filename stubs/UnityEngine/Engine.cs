@@ -57,7 +57,7 @@ namespace UnityEngine
             Object asset = ext == ".mat" ? new Material { mainTexture = new Texture2D() } : ext == ".shader" ? new Shader() : ext == ".png" || ext == ".psd" || ext == ".jpg" ? new Texture2D()
                 : ext == ".wav" || ext == ".ogg" ? new AudioClip() : new TextAsset { text = text };
             asset.name = name;
-            return asset as T ?? (typeof(T) == typeof(Object) ? (T)asset : null);
+            return asset as T;
         }
     }
 
