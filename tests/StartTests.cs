@@ -47,12 +47,14 @@ namespace Tests
             Host.Click(mod.DoSettingsWindowContents, "CoolingEfficiency");
             Assert.Equal(!cooling, ElveRiaMod.Settings.CoolingEfficiency);
             mod.WriteSettings();
-            Assert.Equal(pipes.options[pipes.defaultSetting].value, pipes.Val);
+            Assert.Equal(pipes.options[2].value, pipes.Val);
             var read = LoadedModManager.ReadModSettings<ElveRia.Settings>(Start.Content.PackageId, nameof(ElveRiaMod));
             Assert.Equal(2, read.ModOptionDefValues["PipeVisibility"]);
             Assert.Equal(!cooling, read.CoolingEfficiency);
             Assert.Equal(Start.Content.PackageId + " v1.0.14", read.LastVersion);
 
+            File.WriteAllText(LoadedModManager.GetSettingsFilename(Start.Content.PackageId, nameof(ElveRiaMod)), "<SettingsBlock><ModSettings /></SettingsBlock>");
+            Assert.True(LoadedModManager.ReadModSettings<ElveRia.Settings>(Start.Content.PackageId, nameof(ElveRiaMod)).CoolingEfficiency);
             ElveRiaMod.Settings.CoolingEfficiency = cooling;
             ElveRiaMod.Settings.ModOptionDefValues["PipeVisibility"] = pipes.defaultSetting;
 

@@ -80,7 +80,7 @@ namespace ElveRia
 
         public override string SettingsCategory()
         {
-            return string.Empty;
+            return Content.Name;
         }
 
         // window where the settings are located

@@ -64,12 +64,9 @@ namespace ElveRia
 
         public float Val;
 
-        /// <summary>
-        /// Val is taken from the defaultSetting entry, not from the stored selection.
-        /// </summary>
         public void ResolveSetting()
         {
-            Val = options[defaultSetting].value;
+            Val = Setting.value;
         }
 
         public override void ResolveReferences()

@@ -128,9 +128,8 @@ namespace ElveRia
 
             Scribe_Values.Look<string>(ref this.LastVersion,nameof(LastVersion), "");
 
-            // A missing key loads as false, not as the field's initial true; forceSave writes the
-            // value even when it is false.
-            Scribe_Values.Look<bool>(ref this.CoolingEfficiency,nameof(CoolingEfficiency), false, true);
+            // forceSave writes the value even when it equals the default.
+            Scribe_Values.Look<bool>(ref this.CoolingEfficiency,nameof(CoolingEfficiency), true, true);
 
             // selection recreates this dictionary whenever it is null.
             Scribe_Collections.Look<string, int>(ref this.ModOptionDefValues, "ModOptionDefValues", LookMode.Value, LookMode.Value);
