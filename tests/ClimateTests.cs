@@ -258,9 +258,13 @@ namespace Tests
             Map map = Host.NewMap();
             Row("DBH_AirPipe", map, A, 3);
             Host.Spawn("DBH_SewagePipe", map, A + IntVec3.North);
+            Host.Spawn("DBH_WaterPipe", map, A + IntVec3.North * 2);
+            Host.Spawn("DBH_HeatingPipe", map, A + IntVec3.North * 3);
             map.mapDrawer.RegenerateEverythingNow();
             Assert.Equal(12, Layer(map, "SectionLayer_AirDuctOverlay").subMeshes.Sum(m => m.verts.Count));
             Assert.Equal(4, Layer(map, "SectionLayer_SewagePipeOverlay").subMeshes.Sum(m => m.verts.Count));
+            Assert.Equal(4, Layer(map, "SectionLayer_WaterPipeOverlay").subMeshes.Sum(m => m.verts.Count));
+            Assert.Equal(4, Layer(map, "SectionLayer_HeatingPipeOverlay").subMeshes.Sum(m => m.verts.Count));
             Assert.True(Layer(map, "SectionLayer_FertilizerGrid").subMeshes.Single().disabled);
             Find.DesignatorManager.Select(new Designator_Build(DefDatabase<ThingDef>.GetNamed("DBH_AirPipe")));
             map.mapDrawer.DrawMapMesh();
@@ -294,7 +298,9 @@ namespace Tests
             Host.Spawn("DBH_SewagePipe", map, A + E);
             var des = (Designator)System.Activator.CreateInstance(DefDatabase<DesignationCategoryDef>.GetNamed("DBHPlumbing").specialDesignatorClasses.Single());
             des.ProcessInput(null);
-            ((FloatMenu)Find.WindowStack.windows.Last()).options.First(x => x.Label == "water pipe").Chosen();
+            var menu = (FloatMenu)Find.WindowStack.windows.Last();
+            Assert.DoesNotContain(menu.options, x => x.Label == "gas pipe");
+            menu.options.Single(x => x.Label == "water pipe").Chosen();
             Assert.Same(des, Find.DesignatorManager.SelectedDesignator);
             Assert.True(des.CanDesignateCell(A).Accepted);
             des.DesignateMultiCell(new[] { A, A + E, A + E * 2 });

@@ -59,7 +59,7 @@ public class Designator_RemovePlumbing : Designator
         }
 
         var options = new List<FloatMenuOption>();
-        cachedPipeTypes ??= DefDatabase<ThingDef>.AllDefsListForReading.Where(x => x.thingClass == typeof(Building_Pipe))
+        cachedPipeTypes ??= DefDatabase<ThingDef>.AllDefsListForReading.Where(x => x.thingClass == typeof(Building_Pipe) && x.GetCompProperties<CompProperties_Pipe>() != null)
             .ToList();
         foreach (var cachedPipeType in cachedPipeTypes)
         {
