@@ -11,9 +11,15 @@ namespace Verse
         public Type graphicClass = typeof(Graphic_Single);
         public Vector2 drawSize = Vector2.one;
         public Color color = Color.white;
+        public LinkDrawerType linkType;
+        public LinkFlags linkFlags;
         public Graphic cachedGraphic;
         public Graphic Graphic => cachedGraphic ??= GraphicDatabase.Get(graphicClass, texPath, ShaderDatabase.Cutout, drawSize, color, Color.white);
     }
+
+    public enum LinkDrawerType { None, Basic }
+
+    [Flags] public enum LinkFlags { None = 0, Custom1 = 1, Custom2 = 2, Custom3 = 4, Custom4 = 8 }
 
     public partial class Graphic
     {
