@@ -70,6 +70,21 @@ namespace Tests
         }
 
         [Fact]
+        public void H7_SavedSewageCellLoadsBackAsSaved()
+        {
+            Map map = Host.NewMap();
+            Sewage(map).SetAt(A, 300);
+            Scribe.saver.InitSaving(null, "map");
+            RenlaLix.DubUtils.Hygiene(map).ExposeData();
+            var saved = Scribe.saver.FinalizeSaving();
+            var back = new MapComponent_Hygiene(map);
+            Scribe.loader.InitLoadingFromElement(saved);
+            back.ExposeData();
+            Scribe.loader.FinalizeLoading();
+            Assert.Equal(300f, back.SewageGrid.ValueAtFloat(A));
+        }
+
+        [Fact]
         public void H8_ColonistEmptiesSepticTank()
         {
             Map map = Host.NewMap();

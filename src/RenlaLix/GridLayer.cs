@@ -82,23 +82,15 @@ public class GridLayer : ICellBoolGiver, IExposable
 
     public void ExposeData()
     {
-        // Saved as ushort values; the mapping covers 0 to 100, e.g. 50 becomes 32768 and reads
-        // back as about 50.0008.
-        MapExposeUtility.ExposeUshort(map, c => CompoundFloatToShort(ValueAtFloat(c)), delegate (IntVec3 c, ushort val)
-        {
-            Grid[map.cellIndices.CellToIndex(c)] = compoundShortToFloat(val);
-        }, "Grid");
+        // Saved as the bits of each cell's float, high and low halves apart, so a cell loads back
+        // exactly as it was saved.
+        MapExposeUtility.ExposeUshort(map, c => (ushort)(Bits(c) >> 16), (c, val) => Grid[map.cellIndices.CellToIndex(c)] = BitConverter.Int32BitsToSingle(val << 16), "GridHigh");
+        MapExposeUtility.ExposeUshort(map, c => (ushort)Bits(c), (c, val) => Grid[map.cellIndices.CellToIndex(c)] = BitConverter.Int32BitsToSingle(Bits(c) | val), "GridLow");
     }
 
-    private static ushort CompoundFloatToShort(float depth)
+    private int Bits(IntVec3 c)
     {
-        // Values outside 0 to 100 do not fit this mapping and are not clamped before the cast.
-        return (ushort)Mathf.RoundToInt(depth / 100 * 65535);
-    }
-
-    private static float compoundShortToFloat(ushort depth)
-    {
-        return depth / 65535f * 100;
+        return BitConverter.SingleToInt32Bits(ValueAtFloat(c));
     }
 
     public void AddRadial(IntVec3 center, Map map, float radius, float depth)
