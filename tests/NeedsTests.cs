@@ -124,6 +124,18 @@ namespace Tests
         }
 
         [Fact]
+        public void H14_NoBottleFromADryNet()
+        {
+            Map map = Host.NewMap();
+            Tower(map, 4, 26, 1f);
+            Host.Spawn("DBH_Basin", map, new IntVec3(3, 0, 26));
+            Pawn q = Colonist(map, 24, 4);
+            Start.Tick(1);
+            Assert.Equal(JobCondition.Incompletable, Run(q, Work("DBHStockpileWaterBottles", q)));
+            Assert.Empty(map.listerThings.ThingsOfDef(DubDef.DBH_WaterBottle));
+        }
+
+        [Fact]
         public void H15_ColonistsGetTheNeedsAndTheRulesDecideForOthers()
         {
             Map map = Host.NewMap();
@@ -218,7 +230,8 @@ namespace Tests
             woman.gender = Gender.Female;
             var comp = a.TryGetComp<CompAssignableToPawn_FixtureUnused>();
             var other = (Building_AssignableFixture)b;
-            comp.ToggleGender();
+            Func<Command_Action> genderButton = () => a.GetGizmos().OfType<Command_Action>().SingleOrDefault(g => g.defaultDesc == "ChangeGenderRestriction".Translate());
+            genderButton().ProcessInput(null);
             Assert.Equal(Gender.Female, b.TryGetComp<CompAssignableToPawn_FixtureUnused>().gender);
             Assert.False(other.PawnAllowed(man).Accepted);
             Assert.True(other.PawnAllowed(woman).Accepted);
@@ -229,6 +242,7 @@ namespace Tests
             var bed = (Building_Bed)Host.Spawn("Bed", map, new IntVec3(25, 0, 25));
             bed.CompAssignableToPawn.assignedPawns.Add(man);
             comp.SetBed(bed);
+            Assert.Null(genderButton());
             Assert.True(other.PawnAllowed(man).Accepted);
             Assert.False(other.PawnAllowed(woman).Accepted);
             Assert.Equal("PrivateBathroom", a.GetRoom().Role.defName);
@@ -329,6 +343,8 @@ namespace Tests
             Assert.Equal(0, composter.SpaceLeftForCompostingMaterial);
 
             var fridge = (Building_Fridge)Host.Spawn("DBH_Fridge", map, new IntVec3(7, 0, 5));
+            Host.Spawn("Rations", map, new IntVec3(3, 0, 4));
+            Host.Spawn("MealNutrientPaste", map, new IntVec3(3, 0, 20));
             Thing meal = Host.Spawn("MealNutrientPaste", map, new IntVec3(3, 0, 8));
             Assert.Equal(JobCondition.Succeeded, Run(p, Work("DBHLoadFridge", p)));
             Assert.Contains(meal, fridge.foods);

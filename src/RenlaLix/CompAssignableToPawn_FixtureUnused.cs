@@ -105,9 +105,8 @@ namespace RenlaLix
 						yield return command_Action2;
 					}
 				}
-				// The gender button only appears once linked beds have at least one owner between
-				// them.
-				if (AssignedPawns.Any() && Props.CanSetGender)
+				// The gender button only appears while no beds are linked, where gender applies.
+				if (BedRefs.NullOrEmpty() && Props.CanSetGender)
 				{
 
 					Texture2D icon = ContentFinder<Texture2D>.Get("DBH/UI/unisex");

@@ -78,6 +78,11 @@ namespace RenlaLix
             };
             watercollect.AddFinishAction(delegate ()
             {
+                // A job ended early, by a failed pull or otherwise, fills no bottle.
+                if (ended)
+                {
+                    return;
+                }
                 this.DoX++;
                 (this.job.targetA.Thing as Building_washbucket)?.UseBucket();
                 Thing thing = ThingMaker.MakeThing(ThingDef.Named("DBH_WaterBottle"));

@@ -16,7 +16,8 @@ public class WorkGiver_LoadFridge : WorkGiver_Scanner
             return null;
         }
         Thing food = pawn.Map.listerThings.ThingsInGroup(ThingRequestGroup.FoodSourceNotPlantOrTree)
-            .FirstOrDefault(x => x.def.category == ThingCategory.Item && !x.IsForbidden(pawn) && pawn.CanReserve(x, 1, -1, null, forced));
+            .Where(x => x.def.category == ThingCategory.Item && x.def.IsNutritionGivingIngestible && !x.IsForbidden(pawn) && pawn.CanReserve(x, 1, -1, null, forced))
+            .OrderBy(x => x.Position.DistanceToSquared(pawn.Position)).FirstOrDefault();
         return food == null ? null : JobMaker.MakeJob(DefDatabase<JobDef>.GetNamed("DBHLoadFridge"), t, food);
     }
 }
