@@ -181,7 +181,7 @@ namespace Tests
             Pawn p = Colonist(map, 3, 3);
             Pawn watcher = Colonist(map, 5, 3);
             p.needs.TryGetNeed<Need_Bladder>().CurLevel = 0.1f;
-            Job job = Node<JobGiver_PoopOutside>(Tree).TryGiveJob(p);
+            Job job = Tree.TryIssueJobPackage(p, default).job;
             IntVec3 cell = job.targetA.Cell;
             Assert.Equal(JobCondition.Succeeded, Run(p, job));
             Assert.Equal(1f, p.needs.TryGetNeed<Need_Bladder>().CurLevel);
@@ -198,11 +198,41 @@ namespace Tests
             Assert.Equal(JobCondition.Succeeded, Run(p, job));
             Assert.NotEmpty(map.listerThings.ThingsOfDef(ThingDefOf.Filth_Vomit));
 
-            Thing pan = Host.Spawn("DBH_Bedpan", map, new IntVec3(25, 0, 25));
+            Host.Spawn("Bed", map, new IntVec3(25, 0, 25));
+            Pawn patient = Colonist(map, 25, 25);
+            HealthUtility.AdjustSeverity(patient, HediffDefOf.FoodPoisoning, 1f);
+            patient.needs.TryGetNeed<Need_Bladder>().CurLevel = 0.001f;
+            Start.Tick(150);
+            Thing pan = map.listerThings.ThingsOfDef(ThingDef.Named("DBH_Bedpan")).Single();
+            Assert.True(pan.Position.AdjacentTo8WayOrInside(patient.Position));
+            Assert.True(patient.needs.TryGetNeed<Need_Bladder>().CurLevel > 0.9f);
             job = Work("DBHCleanBedpan", watcher);
             Assert.Equal(JobCondition.Succeeded, Run(watcher, job));
             Assert.True(pan.Destroyed);
             Assert.Equal(1f, watcher.records.GetValue(RecordDefOf.MessesCleaned));
+        }
+
+        [Fact]
+        public void H3_DirtyColonistWashesWithTowerAndHotTankWater()
+        {
+            Map map = Host.NewMap();
+            RenlaLixMod.Settings.PrivacyChecks = true;
+            CompWaterStorage tower = Tower(map, 4, 26, 100f);
+            Host.Spawn("DBH_Basin", map, new IntVec3(3, 0, 26));
+            var hot = Host.Spawn("HotWaterTank", map, new IntVec3(3, 0, 27)).TryGetComp<ElveRia.CompHeatStore>();
+            hot.HeaterTemp = 1f;
+            Pawn p = Colonist(map, 3, 3), watcher = Colonist(map, 3, 24);
+            p.gender = Gender.Female;
+            watcher.gender = Gender.Male;
+            p.needs.TryGetNeed<Need_Hygiene>().CurLevel = 0.2f;
+            Start.Tick(1);
+            Job job = Tree.TryIssueJobPackage(p, default).job;
+            Assert.Equal("DBHWash", job.def.defName);
+            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.True(p.needs.TryGetNeed<Need_Hygiene>().CurLevel >= 0.99f);
+            Assert.True(tower.WaterStorage < 80f);
+            Assert.True(hot.HeaterTemp < 0.5f);
+            Assert.Contains(p.needs.mood.thoughts.memories.memories, m => m.def == DubDef.WashPrivacy);
         }
 
         [Fact]

@@ -36,6 +36,19 @@ namespace Tests
             return job;
         }
 
+        // A colonist whose bladder runs low asks the program's needs think tree for a job, as the host does.
+        static Job Relieve(Pawn pawn)
+        {
+            pawn.needs.TryGetNeed<Need_Bladder>().CurLevel = 0.1f;
+            return DefDatabase<ThinkTreeDef>.GetNamed("DBHNeeds").thinkRoot.TryIssueJobPackage(pawn, default).job;
+        }
+
+        static void Run(Pawn pawn, Job job)
+        {
+            pawn.jobs.StartJob(job);
+            while (pawn.CurJob == job) Start.Tick(1);
+        }
+
         // The command the player clicks among the thing's gizmos.
         static T Gizmo<T>(Thing t, string key) where T : Command =>
             t.GetGizmos().OfType<T>().Single(g => g.defaultLabel == key.Translate());
@@ -50,23 +63,28 @@ namespace Tests
             DefDatabase<DesignationCategoryDef>.GetNamed("DBHHygiene").specialDesignatorClasses.Single(t => t == typeof(Designator_RemoveSewage)));
 
         [Fact]
-        public void H7_SewageFillsTankUntilBlockedAndAlertFires()
+        public void H7_ToiletUseFillsTankUntilBlockedAndAlertFires()
         {
             Map map = Host.NewMap();
-            Thing tank = Host.Spawn("DBH_SepticTank", map, A);
+            Thing toilet = Host.Spawn("DBH_Toilet", map, A);
+            Host.Spawn("DBH_WaterPipe", map, At(0, 1));
+            Comp<CompWaterStorage>(Host.Spawn("DBH_WaterTower", map, At(0, 2))).FillTank();
             Host.Spawn("DBH_SewagePipe", map, At(1, 0));
+            Thing tank = Host.Spawn("DBH_SepticTank", map, At(2, 0));
+            Pawn pawn = Host.Colonist(map, At(0, -3));
             Start.Tick(1);
-            PlumbingNet net = Net(tank);
             var comp = Comp<CompSepticTank>(tank);
-            Assert.Equal(2, net.PipedThings.Count);
-            Assert.True(net.PushSewage(100));
-            Assert.Equal(100f, comp.sewageBuffer, 3);
+            Assert.Equal(3, Net(tank).PipedThings.Count);
+            Job job = Relieve(pawn);
+            Assert.Same(toilet, job.targetA.Thing);
+            Run(pawn, job);
+            Assert.Equal(10f, comp.sewageBuffer, 1);
             Assert.Null(Alert<Alert_BlockedSewer>());
-            net.PushSewage(comp.Props.capacity);
+            comp.sewageBuffer = comp.Props.capacity;
             Start.Tick(1);
             Assert.True(comp.Blocked);
-            Assert.False(net.PushSewage(10));
             Assert.Same(tank, Alert<Alert_BlockedSewer>());
+            Assert.Equal("DBHPoopOutside", Relieve(pawn).def.defName);
         }
 
         [Fact]
@@ -83,6 +101,13 @@ namespace Tests
             Assert.Equal(JobCondition.Succeeded, pawn.jobs.lastJobEndCondition);
             Assert.Equal(0f, comp.sewageBuffer);
             Assert.Equal(5999, Count(map, DubDef.FecalSludge));
+
+            var latrine = (Building_Latrine)Host.Spawn("DBH_Latrine", map, At(0, 3));
+            Run(pawn, Relieve(pawn));
+            Assert.Equal(10f, latrine.sewage);
+            Assert.Equal("DBHEmptyLatrine", Work("DBHEmptySewage", pawn, 100).def.defName);
+            Assert.Equal(0f, latrine.sewage);
+            Assert.Equal(5999 + 10, Count(map, DubDef.FecalSludge));
         }
 
         [Fact]

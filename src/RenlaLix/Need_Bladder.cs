@@ -17,5 +17,10 @@ public class Need_Bladder : Need
     public override void NeedInterval()
     {
         CurLevel -= def.fallPerDay / 400f;
+        if (CurLevel <= 0f && FeedPatientUtility.ShouldBeFed(pawn))
+        {
+            GenPlace.TryPlaceThing(ThingMaker.MakeThing(ThingDef.Named("DBH_Bedpan")), pawn.Position, pawn.Map, ThingPlaceMode.Near);
+            CurLevel = 1f;
+        }
     }
 }
