@@ -110,6 +110,7 @@ namespace Example
             }
             if (t.IsEnum) return Enum.Parse(t, s.Replace('|', ','));
             if (t.IsPrimitive) return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+            if (t == typeof(FloatRange)) { float[] r = s.Split('~').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray(); return new FloatRange(r[0], r[r.Length - 1]); }
             float[] n = s.Trim('(', ')').Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
             if (t == typeof(IntVec2)) return new IntVec2((int)n[0], (int)n[1]);
             if (t == typeof(IntVec3)) return new IntVec3((int)n[0], (int)n[1], (int)n[2]);

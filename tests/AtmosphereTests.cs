@@ -127,6 +127,18 @@ namespace Tests
         }
 
         [Fact]
+        public void V12_WrsKeepsItsBufferWhenTheTankIsFull()
+        {
+            Map map = Host.NewMap();
+            var wrs = Powered((Building_WRS)Host.Spawn("WRS", map, C(7, 3)));
+            Host.Spawn("DBH_SewagePipe", map, C(8, 3));
+            Comp<RenlaLix.CompWaterStorage>(Host.Spawn("WaterTank", map, C(9, 3))).FillTank();
+            wrs.h2oBuffer = 500f;
+            Tick(60);
+            Assert.True(wrs.h2oBuffer >= 500f);
+        }
+
+        [Fact]
         public void V13_ValveSplitsGasNetwork()
         {
             Map map = Host.NewMap();
@@ -214,9 +226,9 @@ namespace Tests
             suit.nutrients = 0f;
             Thing ration = Host.Spawn("RationPack", map, C(12, 12));
             Pawn w = Host.Colonist(map, C(13, 13));
-            var giver = (WorkGiver_Scanner)DefDatabase<WorkGiverDef>.GetNamed("LoadPasteToSuit").Worker;
-            Assert.True(giver.HasJobOnThing(w, station));
-            w.jobs.StartJob(giver.JobOnThing(w, station));
+            Job load = new JobGiver_Work().TryIssueJobPackage(w, default).job;
+            Assert.Same(station, load.targetB.Thing);
+            w.jobs.StartJob(load);
             Tick(200);
             Assert.Equal(1f, suit.nutrients);
             Assert.True(ration.Destroyed);
@@ -348,6 +360,18 @@ namespace Tests
             Suit(p);
             Assert.Equal(-1, Stage("Claustrophile", p));
             Assert.All(Enumerable.Range(0, 5).Select(i => Host.Colonist(map, C(10 + i, 2))), c => Assert.Equal(BMI.Normal, c.needs.TryGetNeed<Need_BodyMass>().CurCategory));
+        }
+
+        [Fact]
+        public void V16_UnfitPawnWorksOutInItsFitnessBlock()
+        {
+            Map map = Host.NewMap();
+            Pawn p = Host.Colonist(map, C(8, 8));
+            Schedule(p, DubDef.Fitness);
+            p.needs.TryGetNeed<Need_Fitness>().CurLevel = 0.5f;
+            Assert.Equal(9f, Giver<JobGiver_Workout>().GetPriority(p));
+            p.needs.TryGetNeed<Need_Fitness>().CurLevel = 0.95f;
+            Assert.Equal(1f, Giver<JobGiver_Workout>().GetPriority(p));
         }
     }
 }

@@ -159,6 +159,7 @@ namespace Tests
             Assert.Equal(6, Lander(map).innerContainer.Count);
             Start.Tick(3200);
             Assert.Equal(missionStatus.Landed, second.missionState);
+            Assert.True(start.landedShipRef.Spawned);
         }
 
         [Fact]
@@ -381,6 +382,48 @@ namespace Tests
             Host.Click(tab.DoWindowContents, "Continue");
             Assert.Equal(missionStatus.Preparing, ship.missionState);
             Assert.False(ship.paused);
+        }
+
+        [Fact]
+        public void V9_FleetTabSwapsCrew()
+        {
+            Host.NewMap();
+            var tab = new MainTabWindow_Fleet();
+            Find.WindowStack.Add(tab);
+            Pawn other = Find.World.worldPawns.AllPawnsAlive.First();
+            ShipData ship = MarsShipUtil.CreateNewShip(DubDef.ShipA, false, shipConfig.Crew);
+            Pawn old = ship.crewManifest[0];
+            tab.selectedShip = ship;
+            Host.Click(tab.DoWindowContents, old.LabelShort);
+            Host.Click(tab.DoWindowContents, "Swap crew");
+            var dialog = Find.WindowStack.Windows.OfType<Dialog_PickColonist>().Single();
+            Host.Click(dialog.DoWindowContents, "Choose");
+            Assert.DoesNotContain(old, ship.crewManifest);
+            Assert.Contains(other, ship.crewManifest);
+        }
+
+        [Fact]
+        public void V9_LandedShipDropsCargo()
+        {
+            Map map = Host.NewMap(3);
+            Fleet_ShipBuilding ship = LandStartShip(map);
+            Thing first = ship.GetDirectlyHeldThings()[0];
+            ship.GetGizmos().OfType<Command_Action>().Single(c => c.defaultLabel == "Drop cargo").action();
+            var dialog = Find.WindowStack.Windows.OfType<Dialog_PickCargoToExtract>().Single();
+            Host.Click(dialog.DoWindowContents, "Drop " + Mathf.Clamp(first.stackCount, 1, 10));
+            Assert.Contains(map.listerThings.AllThings, t => t.def == first.def && (t.Position - ship.Position).LengthHorizontal < 6f);
+            Assert.Equal(5, ship.GetDirectlyHeldThings().Count);
+        }
+
+        [Fact]
+        public void V8_DestroyedShipLeavesItsCrewOnTheMap()
+        {
+            Map map = Host.NewMap(3);
+            Fleet_ShipBuilding ship = LandStartShip(map);
+            var crew = ship.GetDirectlyHeldThings().OfType<Pawn>().ToList();
+            ship.TakeDamage(new DamageInfo(DamageDefOf.Bomb, 99999f));
+            Assert.True(ship.Destroyed);
+            Assert.All(crew, p => Assert.True(p.Spawned && p.Downed));
         }
     }
 }

@@ -360,7 +360,9 @@ namespace Tests
         {
             Map map = Host.NewMap();
             Pawn pawn = Host.Colonist(map, new IntVec3(10, 0, 10)), talkee = Host.Colonist(map, new IntVec3(14, 0, 10));
-            pawn.jobs.StartJob(JobMaker.MakeJob(DefDatabase<JobDef>.GetNamed("ShrinkPatient"), talkee));
+            talkee.guest.hostFactionInt = Faction.OfPlayer;
+            talkee.guest.isPrisonerInt = true;
+            Assert.Same(talkee, Work(pawn, "ShrinkPatient").targetA.Thing);
             Example.Start.Tick(400);
             Assert.Equal(JobCondition.Succeeded, pawn.jobs.lastJobEndCondition);
             Assert.Equal(1f, pawn.records.GetValue(RecordDefOf.PrisonersChatted));
@@ -397,7 +399,7 @@ namespace Tests
             Find.TickManager.ticksGameInt = 30000;
             Example.Start.Tick(1);
             Assert.Equal(1f, map.skyManager.CurSkyGlow);
-            map.GameConditionManager.RegisterCondition(GameConditionMaker.MakeCondition(DefDatabase<GameConditionDef>.GetNamed("Plume"), 5000));
+            Assert.True(Fire("Plume", map));
             Example.Start.Tick(300);
             Assert.Equal(0f, map.skyManager.CurSkyGlow, 2);
         }

@@ -175,7 +175,7 @@ namespace ValtaVex
         public override void Destroy(DestroyMode mode = DestroyMode.Vanish)
         {
             // Pawns inside are downed only when the ship is killed; deconstructing leaves them
-            // unharmed. In every case the contents are then destroyed together with the building.
+            // unharmed. Either way the contents are then dropped beside the ship.
             if (cargo.innerContainer.Count > 0)
                 if (mode == DestroyMode.KillFinalize || mode == DestroyMode.Deconstruct)
                 {
@@ -195,6 +195,7 @@ namespace ValtaVex
                             HealthUtility.DamageUntilDowned(p);
                         }
                     }
+                    cargo.innerContainer.TryDropAll(Position, Map, ThingPlaceMode.Near);
                 }
 
             cargo.innerContainer.ClearAndDestroyContents();
@@ -330,6 +331,14 @@ namespace ValtaVex
             if (Find.Selector.NumSelected == 1)
                 yield return new ShipGizmo { ship = this };
 
+            if (CanOpen)
+            {
+                var command_Action2 = new Command_Action();
+                command_Action2.defaultDesc = "Drop cargo from the ship";
+                command_Action2.action = delegate { Find.WindowStack.Add(new Dialog_PickCargoToExtract(cargo)); };
+                command_Action2.defaultLabel = "Drop cargo";
+                yield return command_Action2;
+            }
 
             if (DebugSettings.godMode)
             {

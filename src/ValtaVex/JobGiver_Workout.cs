@@ -24,9 +24,9 @@ namespace ValtaVex
             if (fitness == null)
                 return 0;
 
-            // Below 90% fitness the priority is a flat 1 in every time block, lower than any
+            // At 90% fitness or more the priority is a flat 1 in every time block, lower than any
             // block-based value above 1.
-            if (fitness.CurLevel < 0.9f)
+            if (fitness.CurLevel >= 0.9f)
                 return 1;
             else
             {

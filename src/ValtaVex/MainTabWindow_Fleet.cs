@@ -283,6 +283,10 @@ namespace ValtaVex
                 // The card starts at x 150, leaving room for the 100 px portrait plus a gap. Its
                 // height is grown by 15 to make up for the 15 px top offset.
                 CharacterCardUtility.DrawCharacterCard(new Rect(150f, 15f, CharacterCardUtility.PawnCardSize(selectPawn).x, CharacterCardUtility.PawnCardSize(selectPawn).y+15f), selectPawn);
+                if ((selectedShip.missionState == missionStatus.Building || selectedShip.missionState == missionStatus.Suspended || selectedShip.missionState == missionStatus.Preparing) && Widgets.ButtonText(new Rect(0, 170f, PawnPortraitSize.x, 30f), "Swap crew"))
+                {
+                    Find.WindowStack.Add(new Dialog_PickColonist(selectPawn, selectedShip));
+                }
             }
             GUI.EndGroup();
         }

@@ -51,10 +51,10 @@ public class Building_WRS : Building
             {
                 poowa.PowerOutput = -poowa.Props.basePowerConsumption;
                 // With a buffer of 500, output is 27.5/1000 = 0.0275. Whatever DistributeWater
-                // leaves over is scaled back up by 1000 into the buffer.
+                // leaves over goes back into the buffer through the inverse conversion.
                 var output = GenMath.LerpDoubleClamped(0f, 1000f, 0f, h2oPerMeter, h2oBuffer) / 1000;
                 SiphonWokers.DistributeWater(ref output, waterpipe);
-                h2oBuffer = output * 1000;
+                h2oBuffer = GenMath.LerpDoubleClamped(0f, h2oPerMeter, 0f, 1000f, output * 1000);
             }
             else
             {

@@ -45,6 +45,8 @@ namespace RimWorld
         public float baseChance;
         public string letterLabel, letterText;
         public LetterDef letterDef;
+        public GameConditionDef gameCondition;
+        public FloatRange durationDays;
         public IncidentWorker workerInt;
         public IncidentWorker Worker => workerInt ??= CreateWorker();
         IncidentWorker CreateWorker() { var w = (IncidentWorker)Activator.CreateInstance(workerClass); w.def = this; return w; }
@@ -59,6 +61,15 @@ namespace RimWorld
         public virtual bool TryExecuteWorker(IncidentParms parms) => false;
         public void SendStandardLetter(IncidentParms parms, LookTargets lookTargets, params NamedArgument[] textArgs) =>
             Find.LetterStack.ReceiveLetter(def.letterLabel ?? def.label, (def.letterText ?? def.description ?? "").Translate(textArgs), def.letterDef ?? LetterDefOf.NegativeEvent, lookTargets);
+    }
+
+    public partial class IncidentWorker_MakeGameCondition : IncidentWorker
+    {
+        public override bool TryExecuteWorker(IncidentParms parms)
+        {
+            ((Map)parms.target).GameConditionManager.RegisterCondition(GameConditionMaker.MakeCondition(def.gameCondition, (int)(def.durationDays.RandomInRange * 60000f)));
+            return true;
+        }
     }
 
     public partial class LetterDef : Def { }

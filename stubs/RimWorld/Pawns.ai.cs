@@ -147,7 +147,7 @@ namespace RimWorld
         public Pawn_WorkSettings(Pawn pawn) { this.pawn = pawn; }
         public bool EverWork => pawn.RaceProps.Humanlike && pawn.Faction == Faction.OfPlayerSilentFail;
         public void Disable(WorkTypeDef w) { if (!disabled.Contains(w)) disabled.Add(w); }
-        public IEnumerable<WorkGiver> WorkGiversInOrderNormal => DefDatabase<WorkGiverDef>.AllDefs.Where(d => !disabled.Contains(d.workType)).Select(d => d.Worker);
+        public IEnumerable<WorkGiver> WorkGiversInOrderNormal => DefDatabase<WorkGiverDef>.AllDefs.Where(d => d.workType != null && !disabled.Contains(d.workType)).Select(d => d.Worker);
     }
 
     public partial class Pawn_InteractionsTracker

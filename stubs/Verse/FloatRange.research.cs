@@ -5,5 +5,6 @@ namespace Verse
     {
         public float min, max;
         public FloatRange(float min, float max) { this.min = min; this.max = max; }
+        public float RandomInRange => Rand.Range(min, max);
     }
 }

@@ -126,14 +126,14 @@ namespace Verse
         public virtual void SetFaction(Faction newFaction, Pawn recruiter = null) => factionInt = newFaction;
         public virtual IThingHolder ParentHolder => holdingOwner;
         public int HitPoints { get => hitPointsInt; set => hitPointsInt = value; }
-        public int MaxHitPoints => 100;
+        public int MaxHitPoints => Mathf.RoundToInt(def.GetStatValueAbstract(StatDefOf.MaxHitPoints));
         public string ThingID => def?.defName + thingIDNumber;
         public virtual string Label => def?.label ?? def?.defName;
         public virtual string LabelCap => Label.CapitalizeFirst();
         public virtual string LabelShort => Label;
         public virtual Vector3 DrawPos => Position.ToVector3Shifted();
         public virtual Graphic Graphic => def?.graphic;
-        public virtual void PostMake() { }
+        public virtual void PostMake() { HitPoints = MaxHitPoints; }
         public virtual void SpawnSetup(Map map, bool respawningAfterLoad)
         {
             mapIndexOrState = map;
