@@ -307,6 +307,8 @@ namespace Tests
             suit.Battery.StoredEnergy = suit.Battery.Props.storedEnergyMax;
             Assert.Null(Giver<JobGiver_ChangeEvaSuit>().TryGiveJob(p));
             Assert.Equal(0f, Giver<JobGiver_Workout>().GetPriority(p));
+            p.needs.rest.CurLevel = 0.1f;
+            Assert.Equal(8f, Giver<JobGiver_GetRestEVASuit>().GetPriority(p));
 
             Pawn bare = Host.Colonist(map, C(3, 3));
             Assert.True(RCellFinder.CanWanderToCell(C(4, 4), bare, bare.Position, null, 0, Danger.Deadly));

@@ -104,6 +104,7 @@ namespace Tests
             flick.ProcessInput(null);
             Assert.Same(Net(a, RenlaLix.PipeType.Water), Net(b, RenlaLix.PipeType.Water));
             Assert.DoesNotContain("ValveClosed", valve.GetInspectString());
+            Assert.Same(valve.def.graphic, valve.Graphic);
         }
 
         static AcceptanceReport Place(string def, Map map, IntVec3 c, Rot4 rot = default) =>

@@ -90,6 +90,7 @@ namespace Tests
             Assert.Equal("Gale", DefDatabase<LocationDef>.GetNamed("GaleCrater").GetFeature.cleanName);
             Assert.All(Find.World.NaturalRockTypesIn(10), r => Assert.Equal("MarsRock", r.defName));
             Assert.Same(mars, Find.CurrentMap.Biome);
+            Assert.DoesNotContain(TerrainDefOf.WaterOceanDeep, Find.CurrentMap.terrainGrid.topGrid);
         }
 
         [Fact]

@@ -220,12 +220,12 @@ namespace Tests
             Sketchbook tunnel = SketchFactory.HabSketches[1];
             Assert.Contains(tunnel.designator, DubDef.Blueprints.resolvedDesignators);
             var cost = tunnel.costCached().Single(c => c.thingDef == DubDef.Aluminium);
-            Assert.Equal(130, cost.count);
+            Assert.Equal(120, cost.count);
             Designator_Sketch des = tunnel.designator;
             Assert.True(des.CanDesignateCell(map.Center).Accepted);
             Assert.False(des.CanDesignateCell(new IntVec3(1, 0, 1)).Accepted);
             des.DesignateSingleCell(map.Center);
-            Assert.Equal(new[] { 40, 26, 2 }, new[] { "PolymerTile", "Wall", "Airlock" }.Select(n => map.listerThings.AllThings.OfType<Blueprint>().Count(b => b.def.entityDefToBuild.defName == n)));
+            Assert.Equal(new[] { 40, 24, 2 }, new[] { "PolymerTile", "Wall", "Airlock" }.Select(n => map.listerThings.AllThings.OfType<Blueprint>().Count(b => b.def.entityDefToBuild.defName == n)));
         }
 
         [Fact]
@@ -241,9 +241,21 @@ namespace Tests
             Assert.Equal(9f, work.GetPriority(eva));
             Assert.Equal(0f, rest.GetPriority(fit));
             Assert.Equal(8f, rest.GetPriority(free));
+            free.jobs.StartJob(rest.TryGiveJob(free));
+            Example.Start.Tick(1);
+            Assert.True(free.needs.rest.Resting);
             Assert.Equal(0f, new ThinkNode_Priority_GetJoy().GetPriority(free));
             Find.TickManager.ticksGameInt = 120000;
             Assert.Equal(6f, new ThinkNode_Priority_GetJoy().GetPriority(free));
+        }
+
+        [Fact]
+        public void V21_InspectPaneSetsAPawnsTimetable()
+        {
+            Pawn p = Scheduled(Host.NewMap(), TimeAssignmentDefOf.Anything);
+            UnityEngine.Event.current = new UnityEngine.Event { type = UnityEngine.EventType.MouseDown, mousePosition = new UnityEngine.Vector2(100f, 10f) };
+            InspectPaneFiller.DoPaneContentsFor(p, new UnityEngine.Rect(0, 0, 900, 700));
+            Assert.Same(TimeAssignmentDefOf.Work, p.timetable.times[1]);
         }
 
         [Fact]
@@ -255,10 +267,13 @@ namespace Tests
             Room room = map.Center.GetRoom(map);
             Assert.False(room.UsesOutdoorTemperature);
             Assert.True(FireUtility.ChanceToStartFireIn(map.Center, map) > 0f);
+            Assert.True(FireUtility.TryStartFireIn(map.Center + IntVec3.East, map, 0.5f));
             Assert.Equal(0f, FireUtility.ChanceToStartFireIn(new IntVec3(3, 0, 3), map));
             map.roofGrid.SetRoof(map.Center + IntVec3.North, null);
             Assert.True(map.Center.GetRoom(map).UsesOutdoorTemperature);
             Assert.Equal(0f, FireUtility.ChanceToStartFireIn(map.Center, map));
+            Example.Start.Tick(150);
+            Assert.Empty(map.listerThings.AllThings.OfType<Fire>());
             var door = (Building_Door)Host.Spawn("Door", map, new IntVec3(5, 0, 5));
             door.StartManualOpenBy(Host.Colonist(map, new IntVec3(5, 0, 6)));
             Example.Start.Tick(24);

@@ -405,6 +405,8 @@ namespace Tests
             Job job = pack.TryGiveJob(p);
             Assert.Equal(JobDefOf.TakeInventory, job.def);
             Assert.Equal(RenlaLixMod.Settings.DrinkCount, job.count);
+            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(job.count, Bottles(p));
             RenlaLixMod.Settings.AllowDrinkPacking = false;
             try { Assert.Null(pack.TryGiveJob(p)); }
             finally { RenlaLixMod.Settings.AllowDrinkPacking = true; }

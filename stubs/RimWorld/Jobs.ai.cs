@@ -195,6 +195,32 @@ namespace RimWorld
         }
     }
 
+    public partial class JobDriver_TakeInventory : JobDriver
+    {
+        public override bool TryMakePreToilReservations(bool errorOnFailed) => pawn.Reserve(job.targetA, job, 1, job.count, null, errorOnFailed);
+        public override IEnumerable<Toil> MakeNewToils()
+        {
+            yield return Toils_Goto.GotoThing(TargetIndex.A, PathEndMode.ClosestTouch).FailOnDespawnedNullOrForbidden(TargetIndex.A);
+            yield return new Toil { initAction = () => pawn.inventory.innerContainer.TryAdd(TargetThingA.SplitOff(Math.Min(job.count, TargetThingA.stackCount))) };
+        }
+    }
+
+    public partial class JobDriver_LayDown : JobDriver
+    {
+        public override bool TryMakePreToilReservations(bool errorOnFailed) => pawn.Reserve(job.targetA, job, 1, -1, null, errorOnFailed);
+        public override IEnumerable<Toil> MakeNewToils()
+        {
+            yield return Toils_Goto.GotoCell(TargetIndex.A, PathEndMode.OnCell);
+            Toil lay = new Toil { defaultCompleteMode = ToilCompleteMode.Never };
+            lay.tickAction = () =>
+            {
+                pawn.needs.rest.TickResting(TargetThingA?.GetStatValue(StatDefOf.BedRestEffectiveness) ?? 1f);
+                if (pawn.needs.rest.CurLevel >= 1f) ReadyForNextToil();
+            };
+            yield return lay;
+        }
+    }
+
     public partial class JobDriver_Ingest : JobDriver
     {
         public bool usingNutrientPasteDispenser;

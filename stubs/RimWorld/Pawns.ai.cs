@@ -8,7 +8,7 @@ using Verse.AI;
 
 namespace RimWorld
 {
-    public enum RestCategory : byte { Exhausted, VeryTired, Tired, Rested }
+    public enum RestCategory : byte { Rested, Tired, VeryTired, Exhausted }
     public enum JoyTickFullJoyAction : byte { None, EndJob, GoToNextToil }
     public enum RandomSocialMode : byte { Off, Quiet, Normal, SuperActive }
 

@@ -156,7 +156,7 @@ namespace RimWorld
             get => switchOnInt;
             set { if (switchOnInt == value) return; switchOnInt = value; parent.BroadcastCompSignal(value ? "FlickedOn" : "FlickedOff"); parent.Map?.mapDrawer.MapMeshDirty(parent.Position, MapMeshFlag.Things); }
         }
-        public Graphic CurrentGraphic => SwitchIsOn ? parent.Graphic : offGraphic ??= GraphicDatabase.Get(parent.def.graphicData.graphicClass, parent.def.graphicData.texPath + "_Off", ShaderDatabase.Cutout, parent.def.graphicData.drawSize, parent.def.graphicData.color, Color.white);
+        public Graphic CurrentGraphic => SwitchIsOn ? parent.def.graphic : offGraphic ??= GraphicDatabase.Get(parent.def.graphicData.graphicClass, parent.def.graphicData.texPath + "_Off", ShaderDatabase.Cutout, parent.def.graphicData.drawSize, parent.def.graphicData.color, Color.white);
         public bool WantsFlick() => wantSwitchOn != switchOnInt;
         public void DoFlick() { SwitchIsOn = !SwitchIsOn; wantSwitchOn = switchOnInt; }
         public override void PostExposeData() { Scribe_Values.Look(ref switchOnInt, "switchOn", true); Scribe_Values.Look(ref wantSwitchOn, "wantSwitchOn", true); }

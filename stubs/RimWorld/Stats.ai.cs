@@ -18,7 +18,7 @@ namespace RimWorld
     [DefOf]
     public static partial class StatDefOf
     {
-        public static StatDef BedRestEffectiveness, ConstructionSpeed, Mass, ResearchSpeed, ResearchSpeedFactor, ToxicSensitivity;
+        public static StatDef BedRestEffectiveness, ConstructionSpeed, Mass, MaxHitPoints, ResearchSpeed, ResearchSpeedFactor, ToxicSensitivity;
     }
 
     public partial class StatDef : Def

@@ -112,8 +112,11 @@ namespace RimWorld
         public IEnumerable<SketchThing> Things => entities.OfType<SketchThing>();
         public IEnumerable<SketchTerrain> Terrain => entities.OfType<SketchTerrain>();
         public CellRect OccupiedRect => entities.Count == 0 ? CellRect.Empty : CellRect.FromLimits(entities.Min(e => e.pos.x), entities.Min(e => e.pos.z), entities.Max(e => e.pos.x), entities.Max(e => e.pos.z));
-        public void AddThing(ThingDef def, IntVec3 pos, Rot4 rot, ThingDef stuff = null, int stackCount = 1, bool canBuildOnWater = false) =>
+        public void AddThing(ThingDef def, IntVec3 pos, Rot4 rot, ThingDef stuff = null, int stackCount = 1, bool canBuildOnWater = false)
+        {
+            entities.RemoveAll(e => e is SketchThing && e.pos == pos);
             entities.Add(new SketchThing { def = def, pos = pos, rot = rot, stuff = stuff, stackCount = stackCount });
+        }
         public void AddTerrain(TerrainDef def, IntVec3 pos, bool wipeIfCollides = true)
         {
             if (wipeIfCollides) entities.RemoveAll(e => e is SketchTerrain && e.pos == pos);

@@ -159,7 +159,7 @@ namespace RimWorld
         public static TerrainDef BeachTerrainAt(IntVec3 loc, BiomeDef biome)
         {
             Map map = MapGenerator.mapBeingGenerated;
-            if (map == null || map.Tile < 0 || !Find.WorldGrid.tileNeighbors[map.Tile].Any(n => Find.WorldGrid[n]?.WaterCovered == true)) return null;
+            if (map == null || map.Tile < 0 || !Find.WorldGrid.tileNeighbors[map.Tile].Any(n => Find.WorldGrid[n]?.biome?.defName == "Ocean")) return null;
             return loc.z < 3 ? TerrainDefOf.WaterOceanDeep : loc.z < 6 ? TerrainDefOf.Sand : null;
         }
     }

@@ -91,7 +91,7 @@ namespace Verse
         public virtual void ResolveReferences(ThingDef parentDef) { }
     }
 
-    public partial class Thing : IExposable, ILoadReferenceable
+    public partial class Thing : IExposable, ILoadReferenceable, ISelectable
     {
         public ThingDef def;
         public int thingIDNumber = -1;
@@ -126,7 +126,7 @@ namespace Verse
         public virtual void SetFaction(Faction newFaction, Pawn recruiter = null) => factionInt = newFaction;
         public virtual IThingHolder ParentHolder => holdingOwner;
         public int HitPoints { get => hitPointsInt; set => hitPointsInt = value; }
-        public int MaxHitPoints => 100;
+        public int MaxHitPoints => Mathf.RoundToInt(this.GetStatValue(StatDefOf.MaxHitPoints));
         public string ThingID => def?.defName + thingIDNumber;
         public virtual string Label => def?.label ?? def?.defName;
         public virtual string LabelCap => Label.CapitalizeFirst();
@@ -288,6 +288,7 @@ namespace Verse
             t.thingIDNumber = Find.UniqueIDsManager.GetNextThingID();
             t.SetStuffDirect(stuff);
             (t as ThingWithComps)?.InitializeComps();
+            t.HitPoints = t.MaxHitPoints;
             t.PostMake();
             return t;
         }
