@@ -138,9 +138,11 @@ namespace Verse
         {
             mapIndexOrState = map;
             map.RegisterThing(this);
+            map.mapDrawer.MapMeshDirty(Position, def.category == ThingCategory.Building ? MapMeshFlag.Things | MapMeshFlag.Buildings : MapMeshFlag.Things);
         }
         public virtual void DeSpawn(DestroyMode mode = DestroyMode.Vanish)
         {
+            Map.mapDrawer.MapMeshDirty(Position, def.category == ThingCategory.Building ? MapMeshFlag.Things | MapMeshFlag.Buildings : MapMeshFlag.Things);
             Map.DeregisterThing(this);
             mapIndexOrState = null;
         }
