@@ -448,6 +448,7 @@ namespace Verse
         {
             Pawn p = GeneratePawn(request.KindDef, request.Faction);
             p.gender = request.FixedGender ?? (Rand.Bool ? Gender.Male : Gender.Female);
+            if (p.story != null) p.story.bodyType = p.gender == Gender.Female ? BodyTypeDefOf.Female : BodyTypeDefOf.Male;
             PawnBioAndNameGenerator.GiveAppropriateBioAndNameTo(p, request.FixedLastName, request.Faction?.def);
             AgeInjuryUtility.GenerateRandomOldAgeInjuries(p, true);
             PawnAddictionHediffsGenerator.GenerateAddictionsAndTolerancesFor(p);
