@@ -66,7 +66,7 @@ namespace Tests
             Assert.Equal("FindSafeAir", p.CurJobDef?.defName);
             Assert.Equal(C(9, 5), p.CurJob.targetA.Cell);
             Assert.Equal(C(9, 5), p.Position);
-            Assert.Null(stay.CurJob);
+            Assert.Equal("Wait", stay.CurJobDef.defName);
             var need = stay.needs.TryGetNeed<Need_O2>();
             Assert.Equal(-1, Stage("LowO2", stay));
             Tick(150 * 8);
@@ -186,7 +186,7 @@ namespace Tests
             Assert.Same(station, refuel.targetA.Thing);
             p.jobs.StartJob(refuel);
             Tick(40);
-            Assert.Null(p.CurJob);
+            Assert.NotSame(refuel, p.CurJob);
             Assert.Equal(JobCondition.Succeeded, p.jobs.lastJobEndCondition);
             Assert.InRange(suit.getPercentO2, 0.5f, 0.6f);
 
@@ -309,6 +309,10 @@ namespace Tests
             Assert.Equal(0f, Giver<JobGiver_Workout>().GetPriority(p));
             p.needs.rest.CurLevel = 0.1f;
             Assert.Equal(8f, Giver<JobGiver_GetRestEVASuit>().GetPriority(p));
+            p.health.downed = true;
+            suit.o2 = 100f;
+            Tick(150);
+            Assert.Equal(JobCondition.InterruptForced, p.jobs.lastJobEndCondition);
 
             Pawn bare = Host.Colonist(map, C(3, 3));
             Assert.True(RCellFinder.CanWanderToCell(C(4, 4), bare, bare.Position, null, 0, Danger.Deadly));

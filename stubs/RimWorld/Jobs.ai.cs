@@ -205,6 +205,12 @@ namespace RimWorld
         }
     }
 
+    public partial class JobDriver_Wait : JobDriver
+    {
+        public override bool TryMakePreToilReservations(bool errorOnFailed) => true;
+        public override IEnumerable<Toil> MakeNewToils() { yield return new Toil { defaultCompleteMode = ToilCompleteMode.Never }; }
+    }
+
     public partial class JobDriver_LayDown : JobDriver
     {
         public override bool TryMakePreToilReservations(bool errorOnFailed) => pawn.Reserve(job.targetA, job, 1, -1, null, errorOnFailed);

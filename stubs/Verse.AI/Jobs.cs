@@ -197,7 +197,11 @@ namespace Verse.AI
             if (curJob == j) { curJob = null; curDriver = null; }
         }
         public void CheckForJobOverride() { }
-        public void JobTrackerTick() => curDriver?.DriverTick();
+        public void JobTrackerTick()
+        {
+            if (curJob == null && pawn.Spawned) StartJob(JobMaker.MakeJob(DefDatabase<JobDef>.GetNamed("Wait")));
+            curDriver?.DriverTick();
+        }
         public void ExposeData()
         {
             Scribe_Deep.Look(ref curJob, "curJob");
