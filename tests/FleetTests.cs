@@ -141,6 +141,7 @@ namespace Tests
             Assert.Equal(6, start.landedShipRef.GetDirectlyHeldThings().Count);
             Assert.Null(Lander(map));
             Assert.True(Letter("Ship landed"));
+            Assert.Empty(map.listerThings.AllThings.OfType<Mote>());
             Assert.Equal(missionStatus.OnRoute, second.missionState);
 
             ShipData built = MarsShipUtil.CreateNewShip(DubDef.ShipA, false, shipConfig.Cargo);

@@ -82,6 +82,7 @@ namespace Verse
         public Texture2D uiIcon = BaseContent.BadTex;
         public Color uiIconColor = Color.white;
         public AltitudeLayer altitudeLayer = AltitudeLayer.Item;
+        public MoteProperties mote = new MoteProperties();
         public float Altitude => Altitudes.AltitudeFor(altitudeLayer);
     }
 
@@ -175,6 +176,15 @@ namespace Verse
         public int spawnTick;
         public float spawnRealTime;
         public override Vector3 DrawPos => exactPosition;
+        public float AgeSecs => (Find.TickManager.TicksGame - spawnTick) / 60f;
+        public override void SpawnSetup(Map map, bool respawningAfterLoad) { base.SpawnSetup(map, respawningAfterLoad); spawnTick = Find.TickManager.TicksGame; }
+        public override void Tick() { if (AgeSecs >= def.mote.Lifespan) Destroy(); }
+    }
+
+    public partial class MoteProperties
+    {
+        public float fadeInTime, solidTime = 1f, fadeOutTime;
+        public float Lifespan => fadeInTime + solidTime + fadeOutTime;
     }
 
     public partial class MoteThrown : Mote

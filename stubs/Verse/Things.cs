@@ -56,6 +56,7 @@ namespace Verse
             base.ResolveReferences();
             foreach (CompProperties c in comps) c.ResolveReferences(this);
             building?.ResolveReferences(this);
+            if (category == ThingCategory.Mote) tickerType = TickerType.Normal;
         }
     }
 
