@@ -104,6 +104,7 @@ namespace Tests
             flick.ProcessInput(null);
             Assert.Same(Net(a, RenlaLix.PipeType.Water), Net(b, RenlaLix.PipeType.Water));
             Assert.DoesNotContain("ValveClosed", valve.GetInspectString());
+            Assert.Same(valve.def.graphic, valve.Graphic);
         }
 
         static AcceptanceReport Place(string def, Map map, IntVec3 c, Rot4 rot = default) =>
@@ -265,6 +266,9 @@ namespace Tests
             Assert.Equal(4, Layer(map, "SectionLayer_SewagePipeOverlay").subMeshes.Sum(m => m.verts.Count));
             Assert.Equal(4, Layer(map, "SectionLayer_WaterPipeOverlay").subMeshes.Sum(m => m.verts.Count));
             Assert.Equal(4, Layer(map, "SectionLayer_HeatingPipeOverlay").subMeshes.Sum(m => m.verts.Count));
+            Host.Spawn("DBH_SewagePipe", map, A + IntVec3.North + E);
+            map.mapDrawer.MapMeshDrawerUpdate_First();
+            Assert.Equal(8, Layer(map, "SectionLayer_SewagePipeOverlay").subMeshes.Sum(m => m.verts.Count));
             Assert.True(Layer(map, "SectionLayer_FertilizerGrid").subMeshes.Single().disabled);
             Find.DesignatorManager.Select(new Designator_Build(DefDatabase<ThingDef>.GetNamed("DBH_AirPipe")));
             map.mapDrawer.DrawMapMesh();

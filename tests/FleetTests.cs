@@ -90,6 +90,7 @@ namespace Tests
             Assert.Equal("Gale", DefDatabase<LocationDef>.GetNamed("GaleCrater").GetFeature.cleanName);
             Assert.All(Find.World.NaturalRockTypesIn(10), r => Assert.Equal("MarsRock", r.defName));
             Assert.Same(mars, Find.CurrentMap.Biome);
+            Assert.DoesNotContain(TerrainDefOf.WaterOceanDeep, Find.CurrentMap.terrainGrid.topGrid);
         }
 
         [Fact]
@@ -140,6 +141,7 @@ namespace Tests
             Assert.Equal(6, start.landedShipRef.GetDirectlyHeldThings().Count);
             Assert.Null(Lander(map));
             Assert.True(Letter("Ship landed"));
+            Assert.Empty(map.listerThings.AllThings.OfType<Mote>());
             Assert.Equal(missionStatus.OnRoute, second.missionState);
 
             ShipData built = MarsShipUtil.CreateNewShip(DubDef.ShipA, false, shipConfig.Cargo);

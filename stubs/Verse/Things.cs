@@ -56,6 +56,7 @@ namespace Verse
             base.ResolveReferences();
             foreach (CompProperties c in comps) c.ResolveReferences(this);
             building?.ResolveReferences(this);
+            if (category == ThingCategory.Mote) tickerType = TickerType.Normal;
         }
     }
 
@@ -91,7 +92,7 @@ namespace Verse
         public virtual void ResolveReferences(ThingDef parentDef) { }
     }
 
-    public partial class Thing : IExposable, ILoadReferenceable
+    public partial class Thing : IExposable, ILoadReferenceable, ISelectable
     {
         public ThingDef def;
         public int thingIDNumber = -1;
@@ -126,21 +127,23 @@ namespace Verse
         public virtual void SetFaction(Faction newFaction, Pawn recruiter = null) => factionInt = newFaction;
         public virtual IThingHolder ParentHolder => holdingOwner;
         public int HitPoints { get => hitPointsInt; set => hitPointsInt = value; }
-        public int MaxHitPoints => Mathf.RoundToInt(def.GetStatValueAbstract(StatDefOf.MaxHitPoints));
+        public int MaxHitPoints => Mathf.RoundToInt(this.GetStatValue(StatDefOf.MaxHitPoints));
         public string ThingID => def?.defName + thingIDNumber;
         public virtual string Label => def?.label ?? def?.defName;
         public virtual string LabelCap => Label.CapitalizeFirst();
         public virtual string LabelShort => Label;
         public virtual Vector3 DrawPos => Position.ToVector3Shifted();
         public virtual Graphic Graphic => def?.graphic;
-        public virtual void PostMake() { HitPoints = MaxHitPoints; }
+        public virtual void PostMake() { }
         public virtual void SpawnSetup(Map map, bool respawningAfterLoad)
         {
             mapIndexOrState = map;
             map.RegisterThing(this);
+            map.mapDrawer.MapMeshDirty(Position, def.category == ThingCategory.Building ? MapMeshFlag.Things | MapMeshFlag.Buildings : MapMeshFlag.Things);
         }
         public virtual void DeSpawn(DestroyMode mode = DestroyMode.Vanish)
         {
+            Map.mapDrawer.MapMeshDirty(Position, def.category == ThingCategory.Building ? MapMeshFlag.Things | MapMeshFlag.Buildings : MapMeshFlag.Things);
             Map.DeregisterThing(this);
             mapIndexOrState = null;
         }
@@ -288,6 +291,7 @@ namespace Verse
             t.thingIDNumber = Find.UniqueIDsManager.GetNextThingID();
             t.SetStuffDirect(stuff);
             (t as ThingWithComps)?.InitializeComps();
+            t.HitPoints = t.MaxHitPoints;
             t.PostMake();
             return t;
         }
