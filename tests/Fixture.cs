@@ -44,6 +44,14 @@ namespace Tests
             return GenSpawn.Spawn(t, cell, map, rot);
         }
 
+        // Starts the job and ticks until it ends (at most max ticks); the condition it ended with.
+        public static JobCondition Run(Pawn p, Verse.AI.Job job, int max = 5000)
+        {
+            p.jobs.StartJob(job);
+            for (int i = 0; i < max && p.jobs.curJob == job; i++) Start.Tick(1);
+            return p.jobs.curJob == job ? JobCondition.Ongoing : p.jobs.lastJobEndCondition;
+        }
+
         // Draws the window's contents once, then clicks the control drawn with this label and draws again.
         public static void Click(System.Action<Rect> draw, string label)
         {

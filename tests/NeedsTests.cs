@@ -44,13 +44,6 @@ namespace Tests
             return new IntVec3(x0 + 1, 0, z0 + 1).GetRoom(map);
         }
 
-        static JobCondition Run(Pawn p, Job job, int max = 5000)
-        {
-            p.jobs.StartJob(job);
-            for (int i = 0; i < max && p.jobs.curJob == job; i++) Start.Tick(1);
-            return p.jobs.curJob == job ? JobCondition.Ongoing : p.jobs.lastJobEndCondition;
-        }
-
         static T Designator<T>() where T : Designator
         {
             return DefDatabase<DesignationCategoryDef>.GetNamed("DBHHygiene").resolvedDesignators.OfType<T>().Single();
@@ -70,7 +63,7 @@ namespace Tests
             map.terrainGrid.SetTerrain(new IntVec3(7, 0, 3), DefDatabase<TerrainDef>.GetNamed("WaterShallow"));
             job = Tree.TryIssueJobPackage(p, default).job;
             Assert.Equal(DubDef.DBHDrinkFromGround, job.def);
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             Assert.Equal(1f, Thirst(p).CurLevel);
 
             Pawn q = Colonist(map, 24, 24, 0.2f);
@@ -79,7 +72,7 @@ namespace Tests
             Start.Tick(1);
             job = new JobGiver_DrinkWater().TryGiveJob(q);
             Assert.Equal(DubDef.DBHDrinkFromBasin, job.def);
-            Assert.Equal(JobCondition.Succeeded, Run(q, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(q, job));
             Assert.Equal(100f - 0.04f * 400, tower.WaterStorage, 1);
             Assert.True(Thirst(q).CurLevel >= 0.99f);
         }
@@ -94,7 +87,7 @@ namespace Tests
             Start.Tick(1);
             Job job = Node<JobGiver_PackDrink>(Tree).TryGiveJob(p);
             Assert.Equal(DubDef.DBHPackWaterBottle, job.def);
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             int count = RenlaLixMod.Settings.DrinkCount;
             Assert.Equal(count, Bottles(p));
             Assert.Equal(100f - 0.5f * count, tower.WaterStorage, 2);
@@ -102,14 +95,14 @@ namespace Tests
             Thirst(p).CurLevel = 0.2f;
             job = new JobGiver_DrinkWater().TryGiveJob(p);
             Assert.Equal(JobDefOf.Ingest, job.def);
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             Assert.Equal(0.7f, Thirst(p).CurLevel, 1);
             Assert.Equal(count - 1, Bottles(p));
 
             Pawn q = Colonist(map, 24, 4);
             job = Work("DBHStockpileWaterBottles", q);
             Assert.Equal(WorkGiver_StockpileWaterBottles.StockTarget, job.count);
-            Assert.Equal(JobCondition.Succeeded, Run(q, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(q, job));
             Assert.Equal(10, map.listerThings.ThingsOfDef(DubDef.DBH_WaterBottle).Sum(t => t.stackCount));
             Assert.Null(Work("DBHStockpileWaterBottles", q));
 
@@ -119,7 +112,7 @@ namespace Tests
             job = Work("DBHAdministerFluids", p);
             Assert.Equal(DubDef.DBHAdministerFluids, job.def);
             Assert.Same(patient, job.targetB.Thing);
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             Assert.True(Thirst(patient).CurLevel > 0.5f);
         }
 
@@ -131,7 +124,7 @@ namespace Tests
             Host.Spawn("DBH_Basin", map, new IntVec3(3, 0, 26));
             Pawn q = Colonist(map, 24, 4);
             Start.Tick(1);
-            Assert.Equal(JobCondition.Incompletable, Run(q, Work("DBHStockpileWaterBottles", q)));
+            Assert.Equal(JobCondition.Incompletable, Host.Run(q, Work("DBHStockpileWaterBottles", q)));
             Assert.Empty(map.listerThings.ThingsOfDef(DubDef.DBH_WaterBottle));
         }
 
@@ -195,7 +188,7 @@ namespace Tests
             p.needs.TryGetNeed<Need_Bladder>().CurLevel = 0.1f;
             Job job = Tree.TryIssueJobPackage(p, default).job;
             IntVec3 cell = job.targetA.Cell;
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             Assert.Equal(1f, p.needs.TryGetNeed<Need_Bladder>().CurLevel);
             Assert.Equal(10f, DubUtils.Hygiene(map).SewageGrid.ValueAt(cell));
             Assert.Contains(cell.GetThingList(map), t => t.def == DubDef.FilthFaeces || t.def == DubDef.FilthUrine);
@@ -207,7 +200,7 @@ namespace Tests
             job = Enumerable.Range(0, 3000).Select(_ => giver.TryGiveJob(watcher)).FirstOrDefault(j => j != null);
             Assert.Null(job);
             job = Enumerable.Range(0, 3000).Select(_ => giver.TryGiveJob(p)).First(j => j != null);
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             Assert.NotEmpty(map.listerThings.ThingsOfDef(ThingDefOf.Filth_Vomit));
 
             Host.Spawn("Bed", map, new IntVec3(25, 0, 25));
@@ -219,7 +212,7 @@ namespace Tests
             Assert.True(pan.Position.AdjacentTo8WayOrInside(patient.Position));
             Assert.True(patient.needs.TryGetNeed<Need_Bladder>().CurLevel > 0.9f);
             job = Work("DBHCleanBedpan", watcher);
-            Assert.Equal(JobCondition.Succeeded, Run(watcher, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(watcher, job));
             Assert.True(pan.Destroyed);
             Assert.Equal(1f, watcher.records.GetValue(RecordDefOf.MessesCleaned));
         }
@@ -240,7 +233,7 @@ namespace Tests
             Start.Tick(1);
             Job job = Tree.TryIssueJobPackage(p, default).job;
             Assert.Equal("DBHWash", job.def.defName);
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             Assert.True(p.needs.TryGetNeed<Need_Hygiene>().CurLevel >= 0.99f);
             Assert.True(tower.WaterStorage < 80f);
             Assert.True(hot.HeaterTemp < 0.5f);
@@ -294,7 +287,7 @@ namespace Tests
             Start.Tick(30);
             Assert.True(p.health.hediffSet.HasHediff(DubDef.Washing));
             Assert.True(heater.TryGetComp<Comp_SaunaHeater>().steamTicks > 0);
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             Assert.False(p.health.hediffSet.HasHediff(DubDef.Washing));
             Assert.True(p.needs.joy.CurLevel > 0.2f);
         }
@@ -315,7 +308,7 @@ namespace Tests
                 p.needs.TryGetNeed<Need_Hygiene>().CurLevel = 0.2f;
                 Job job = Joy(giver, p);
                 Assert.Same(target, job.targetA.Thing);
-                Assert.Equal(JobCondition.Succeeded, Run(p, job));
+                Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
                 Assert.True(p.needs.joy.CurLevel > 0.3f, giver);
                 Assert.True(p.needs.TryGetNeed<Need_Hygiene>().CurLevel > 0.2f, giver);
             }
@@ -323,10 +316,10 @@ namespace Tests
             q.needs.joy.CurLevel = 0.2f;
             Job watch = Joy("DBHWatchWashingMachine", q);
             Assert.Same(washer, watch.targetA.Thing);
-            Assert.Equal(JobCondition.Incompletable, Run(q, watch));
+            Assert.Equal(JobCondition.Incompletable, Host.Run(q, watch));
             Host.Spawn("PowerConduit", map, washer.Position);
             Start.Tick(1);
-            Assert.Equal(JobCondition.Succeeded, Run(q, Joy("DBHWatchWashingMachine", q)));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(q, Joy("DBHWatchWashingMachine", q)));
             Assert.True(q.needs.joy.CurLevel > 0.25f);
         }
 
@@ -368,7 +361,7 @@ namespace Tests
             var composter = (Building_Composter)Host.Spawn("DBH_Composter", map, new IntVec3(5, 0, 5));
             Thing sludge = Host.Spawn("FecalSludge", map, new IntVec3(3, 0, 6));
             sludge.stackCount = 30;
-            Assert.Equal(JobCondition.Succeeded, Run(p, Work("DBHLoadComposter", p)));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, Work("DBHLoadComposter", p)));
             Assert.Equal(Building_Composter.Capacity, composter.compostCount);
             Assert.Equal(0, composter.SpaceLeftForCompostingMaterial);
 
@@ -376,7 +369,7 @@ namespace Tests
             Host.Spawn("Rations", map, new IntVec3(3, 0, 4));
             Host.Spawn("MealNutrientPaste", map, new IntVec3(3, 0, 20));
             Thing meal = Host.Spawn("MealNutrientPaste", map, new IntVec3(3, 0, 8));
-            Assert.Equal(JobCondition.Succeeded, Run(p, Work("DBHLoadFridge", p)));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, Work("DBHLoadFridge", p)));
             Assert.Contains(meal, fridge.foods);
             Assert.False(meal.Spawned);
 
@@ -384,7 +377,7 @@ namespace Tests
             var drain = Designator<Designator_DrainWater>();
             drain.DesignateMultiCell(new[] { tower.parent.Position });
             Assert.NotNull(map.designationManager.DesignationOn(tower.parent, DubDef.drainOutDes));
-            Assert.Equal(JobCondition.Succeeded, Run(p, Work("DBHDrainWater", p)));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, Work("DBHDrainWater", p)));
             Assert.Equal(0f, tower.WaterStorage);
             Assert.Null(map.designationManager.DesignationOn(tower.parent, DubDef.drainOutDes));
             Assert.False(drain.CanDesignateCell(tower.parent.Position).Accepted);
@@ -430,7 +423,7 @@ namespace Tests
             Thirst(p).CurLevel = 0.2f;
             job = drink.TryGiveJob(p);
             Assert.Equal(DubDef.DBHDrinkFromBasin, job.def);
-            Assert.Equal(JobCondition.Incompletable, Run(p, job));
+            Assert.Equal(JobCondition.Incompletable, Host.Run(p, job));
             Assert.True(tower.WaterStorage < 0.04f);
 
             Thing meal = Host.Spawn("MealNutrientPaste", map, new IntVec3(5, 0, 5));
@@ -451,7 +444,7 @@ namespace Tests
             Job job = pack.TryGiveJob(p);
             Assert.Equal(JobDefOf.TakeInventory, job.def);
             Assert.Equal(RenlaLixMod.Settings.DrinkCount, job.count);
-            Assert.Equal(JobCondition.Succeeded, Run(p, job));
+            Assert.Equal(JobCondition.Succeeded, Host.Run(p, job));
             Assert.Equal(job.count, Bottles(p));
             RenlaLixMod.Settings.AllowDrinkPacking = false;
             try { Assert.Null(pack.TryGiveJob(p)); }

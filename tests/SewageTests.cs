@@ -43,12 +43,6 @@ namespace Tests
             return DefDatabase<ThinkTreeDef>.GetNamed("DBHNeeds").thinkRoot.TryIssueJobPackage(pawn, default).job;
         }
 
-        static void Run(Pawn pawn, Job job)
-        {
-            pawn.jobs.StartJob(job);
-            while (pawn.CurJob == job) Start.Tick(1);
-        }
-
         // The command the player clicks among the thing's gizmos.
         static T Gizmo<T>(Thing t, string key) where T : Command =>
             t.GetGizmos().OfType<T>().Single(g => g.defaultLabel == key.Translate());
@@ -77,7 +71,7 @@ namespace Tests
             Assert.Equal(3, Net(tank).PipedThings.Count);
             Job job = Relieve(pawn);
             Assert.Same(toilet, job.targetA.Thing);
-            Run(pawn, job);
+            Host.Run(pawn, job);
             Assert.Equal(10f, comp.sewageBuffer, 1);
             Assert.Null(Alert<Alert_BlockedSewer>());
             comp.sewageBuffer = comp.Props.capacity;
@@ -118,7 +112,7 @@ namespace Tests
             Assert.Equal(5999, Count(map, DubDef.FecalSludge));
 
             var latrine = (Building_Latrine)Host.Spawn("DBH_Latrine", map, At(0, 3));
-            Run(pawn, Relieve(pawn));
+            Host.Run(pawn, Relieve(pawn));
             Assert.Equal(10f, latrine.sewage);
             Assert.Equal("DBHEmptyLatrine", Work("DBHEmptySewage", pawn, 100).def.defName);
             Assert.Equal(0f, latrine.sewage);
