@@ -369,6 +369,20 @@ namespace Tests
         }
 
         [Fact]
+        public void V16_TiredPawnSleepsInBedAndTakesItsBodyType()
+        {
+            Map map = Host.NewMap();
+            Host.Spawn("Bed", map, C(4, 4));
+            Pawn p = Host.Colonist(map, C(8, 8));
+            p.needs.TryGetNeed<Need_BodyMass>().CurLevel = 0.1f;
+            p.needs.rest.CurLevel = 0.1f;
+            p.jobs.StartJob(new JobGiver_GetRest().TryGiveJob(p));
+            Tick(600);
+            Assert.True(p.InBed());
+            Assert.Equal(BodyTypeDefOf.Thin, p.story.bodyType);
+        }
+
+        [Fact]
         public void V16_UnfitPawnWorksOutInItsFitnessBlock()
         {
             Map map = Host.NewMap();

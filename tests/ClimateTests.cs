@@ -269,6 +269,9 @@ namespace Tests
             Host.Spawn("DBH_SewagePipe", map, A + IntVec3.North + E);
             map.mapDrawer.MapMeshDrawerUpdate_First();
             Assert.Equal(8, Layer(map, "SectionLayer_SewagePipeOverlay").subMeshes.Sum(m => m.verts.Count));
+            Host.Spawn("DBH_Toilet", map, A + IntVec3.North + E * 2);
+            map.mapDrawer.MapMeshDrawerUpdate_First();
+            Assert.Equal(12, Layer(map, "SectionLayer_SewagePipeOverlay").subMeshes.Sum(m => m.verts.Count));
             Assert.True(Layer(map, "SectionLayer_FertilizerGrid").subMeshes.Single().disabled);
             Find.DesignatorManager.Select(new Designator_Build(DefDatabase<ThingDef>.GetNamed("DBH_AirPipe")));
             map.mapDrawer.DrawMapMesh();

@@ -425,6 +425,7 @@ namespace Tests
             var crew = ship.GetDirectlyHeldThings().OfType<Pawn>().ToList();
             ship.TakeDamage(new DamageInfo(DamageDefOf.Bomb, 99999f));
             Assert.True(ship.Destroyed);
+            Assert.Equal(missionStatus.Destroyed, ship.ShipData.missionState);
             Assert.All(crew, p => Assert.True(p.Spawned && p.Downed));
         }
     }

@@ -108,6 +108,8 @@ namespace Tests
 
             Thing bed = Host.Spawn("Bed", map, new IntVec3(26, 0, 26));
             Pawn patient = Colonist(map, 26, 26, 0.1f);
+            patient.needs.TryGetNeed<ValtaVex.Need_O2>().HediffAdjuster(DefDatabase<HediffDef>.GetNamed("o2saturation"), 0.5f);
+            Assert.Null(Work("DBHAdministerFluids", p));
             HealthUtility.AdjustSeverity(patient, DubDef.DBHDehydration, 0.2f);
             job = Work("DBHAdministerFluids", p);
             Assert.Equal(DubDef.DBHAdministerFluids, job.def);
@@ -207,6 +209,10 @@ namespace Tests
             Pawn patient = Colonist(map, 25, 25);
             HealthUtility.AdjustSeverity(patient, HediffDefOf.FoodPoisoning, 1f);
             patient.needs.TryGetNeed<Need_Bladder>().CurLevel = 0.001f;
+            Host.Spawn("Bed", map, new IntVec3(5, 0, 25));
+            Pawn sleeper = Colonist(map, 5, 25);
+            sleeper.needs.TryGetNeed<ValtaVex.Need_O2>().HediffAdjuster(DefDatabase<HediffDef>.GetNamed("o2saturation"), 0.5f);
+            sleeper.needs.TryGetNeed<Need_Bladder>().CurLevel = 0.001f;
             Start.Tick(150);
             Thing pan = map.listerThings.ThingsOfDef(ThingDef.Named("DBH_Bedpan")).Single();
             Assert.True(pan.Position.AdjacentTo8WayOrInside(patient.Position));

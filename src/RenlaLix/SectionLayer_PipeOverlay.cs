@@ -105,7 +105,7 @@ namespace RenlaLix
 			{
 				foreach (var current4 in GridsUtility.GetThingList(current3, Map))
 				{
-					if (current4.TryGetComp<CompPipe>() is CompPipe comp && comp.mode == mode)
+					if ((current4 as ThingWithComps)?.GetComps<CompPipe>().FirstOrDefault(x => x.mode == mode) is CompPipe comp)
 					{
 						// Multi-cell things are printed only from their origin cell so they are
 						// not drawn once per covered cell.

@@ -175,7 +175,9 @@ namespace ValtaVex
         public override void Destroy(DestroyMode mode = DestroyMode.Vanish)
         {
             // Pawns inside are downed only when the ship is killed; deconstructing leaves them
-            // unharmed. Either way the contents are then dropped beside the ship.
+            // unharmed. Either way the contents are then dropped beside the ship, and the ship is lost.
+            if (mode == DestroyMode.KillFinalize || mode == DestroyMode.Deconstruct)
+                ShipData.missionState = missionStatus.Destroyed;
             if (cargo.innerContainer.Count > 0)
                 if (mode == DestroyMode.KillFinalize || mode == DestroyMode.Deconstruct)
                 {

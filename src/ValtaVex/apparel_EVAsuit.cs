@@ -158,6 +158,7 @@ public class Apparel_EVAsuit : Apparel
         Scribe_Values.Look(ref o2, "o2", 20000f);
         Scribe_Values.Look(ref co2, "co2");
         Scribe_Values.Look(ref pressure, "pressure", 1000f);
+        Scribe_Values.Look(ref co2Scrubber, "co2Scrubber", 1000f);
     }
 
     public override IEnumerable<Gizmo> GetWornGizmos()

@@ -39,7 +39,7 @@ namespace RimWorld
 
     public static partial class FeedPatientUtility
     {
-        public static bool ShouldBeFed(Pawn p) => p.Spawned && p.InBed() && (p.Downed || p.health.hediffSet.hediffs.Count > 0) && (p.IsColonist || p.IsPrisonerOfColony);
+        public static bool ShouldBeFed(Pawn p) => p.Spawned && p.InBed() && HealthAIUtility.ShouldSeekMedicalRest(p) && (p.IsColonist || p.IsPrisonerOfColony);
     }
 
     public static partial class HealthAIUtility

@@ -278,7 +278,7 @@ namespace Verse.AI
             Map map = pawn.Map;
             if (dest.HasThing && peMode == PathEndMode.InteractionCell && dest.Thing.def.hasInteractionCell) return dest.Thing.InteractionCell;
             if (!dest.HasThing && (peMode == PathEndMode.OnCell || dest.Cell.Standable(map))) return dest.Cell;
-            if (dest.HasThing && dest.Thing.Spawned && dest.Thing.def.passability != Traversability.Impassable && peMode != PathEndMode.OnCell) return dest.Cell;
+            if (dest.HasThing && dest.Thing.Spawned && dest.Thing.def.passability != Traversability.Impassable) return dest.Cell;
             CellRect rect = dest.HasThing && dest.Thing.Spawned ? dest.Thing.OccupiedRect() : CellRect.SingleCell(dest.Cell);
             foreach (IntVec3 c in rect.AdjacentCells) if (c.InBounds(map) && c.Standable(map)) return c;
             return dest.Cell;

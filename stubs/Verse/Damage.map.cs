@@ -61,13 +61,14 @@ namespace Verse
         public int damAmount;
         public Thing instigator;
         public float chanceToStartFire;
+        public HashSet<Thing> damagedThings = new HashSet<Thing>();
         public void StartExplosion()
         {
             foreach (IntVec3 c in GenRadial.RadialCellsAround(Position, radius, true).Where(c => c.InBounds(Map)).ToList()) AffectCell(c);
         }
         public void AffectCell(IntVec3 c)
         {
-            foreach (Thing t in c.GetThingList(Map).ToList()) if (t != instigator && t != this) t.TakeDamage(new DamageInfo(damType, damAmount, 0f, -1f, instigator));
+            foreach (Thing t in c.GetThingList(Map).ToList()) if (t != instigator && t != this && damagedThings.Add(t)) t.TakeDamage(new DamageInfo(damType, damAmount, 0f, -1f, instigator));
             if (chanceToStartFire > 0f && Rand.Chance(chanceToStartFire)) FireUtility.TryStartFireIn(c, Map, 0.1f);
         }
     }
