@@ -81,6 +81,22 @@ namespace Tests
         }
 
         [Fact]
+        public void V11_HabReadoutShowsTheCellsAirAndRestoresTheUi()
+        {
+            Map map = Host.NewMap();
+            foreach (float x in new[] { 5f, -5f })
+            {
+                UnityEngine.Event.current = new UnityEngine.Event { type = UnityEngine.EventType.Repaint, mousePosition = new UnityEngine.Vector2(x, 5f) };
+                Widgets.drawn.Clear();
+                map.AirComp().MapComponentOnGUI();
+                Assert.Equal(x > 0f, Widgets.drawn.Any(d => d.label == "Unsafe"));
+                Assert.Equal(UnityEngine.Color.white, UnityEngine.GUI.color);
+                Assert.Equal(GameFont.Small, Text.Font);
+                Assert.Equal(UnityEngine.TextAnchor.UpperLeft, Text.Anchor);
+            }
+        }
+
+        [Fact]
         public void V12_LifeSupportMachinesMoveGas()
         {
             Map map = Host.NewMap();

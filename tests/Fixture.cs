@@ -52,6 +52,18 @@ namespace Tests
             return p.jobs.curJob == job ? JobCondition.Ongoing : p.jobs.lastJobEndCondition;
         }
 
+        // Saves the object as a save game holds it, then loads it back as a new object.
+        public static T Reload<T>(T saved) where T : class, IExposable
+        {
+            T back = null;
+            Scribe.saver.InitSaving(null, "save");
+            Scribe_Deep.Look(ref saved, "saved");
+            Scribe.loader.InitLoadingFromElement(Scribe.saver.FinalizeSaving());
+            Scribe_Deep.Look(ref back, "saved");
+            Scribe.loader.FinalizeLoading();
+            return back;
+        }
+
         // Draws the window's contents once, then clicks the control drawn with this label and draws again.
         public static void Click(System.Action<Rect> draw, string label)
         {

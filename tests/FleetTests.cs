@@ -53,7 +53,7 @@ namespace Tests
         [Fact]
         public void V2_NewGamePagesPickPlanetAndAstronauts()
         {
-            Host.NewMap();
+            Host.NewMap(1);
             Page first = Find.Scenario.GetFirstConfigPage();
             Assert.IsType<Page_CreateMarsParams>(first);
             Assert.IsType<Page_SelectLandingSite>(first.next);
@@ -74,9 +74,14 @@ namespace Tests
             Assert.True(Page_SelectLandingSite.DoingMapSettings);
             Assert.Equal(40, ScreenshotUtil.MapTexture.width);
             Assert.True(site.CanDoNext());
+            Find.WorldObjects.Add(new Settlement { def = DefDatabase<WorldObjectDef>.GetNamed("Settlement"), Tile = 10 });
+            Assert.False(site.CanDoNext());
+            Assert.True(Message("TileOccupied"));
             Pawn pawn = StartingPawnUtility.NewGeneratedStartingPawn();
             Assert.Same(DubDef.Commander, pawn.kindDef);
             Assert.Same(Faction.OfPlayer, pawn.Faction);
+            Draw(new Page_ConfigureStartingPawns().DoWindowContents);
+            Assert.Contains(SkillDefOf.Shooting, DefDatabase<SkillDef>.AllDefsListForReading);
         }
 
         [Fact]
@@ -105,6 +110,11 @@ namespace Tests
             Vector3 before = moons[0].DrawPos;
             Start.Tick(100);
             Assert.NotEqual(before, moons[0].DrawPos);
+            WorldObject_Sat phobos = moons.Single(m => m.def.defName == "Phobos");
+            before = phobos.DrawPos;
+            for (int i = 0; i < 60000 * 0.32f; i++) phobos.Tick();
+            Assert.True((phobos.DrawPos - before).magnitude > phobos.Periapsis.magnitude);
+            Assert.Equal(phobos.DrawPos, Host.Reload(phobos).DrawPos);
             Find.World.renderer.DrawWorldLayers();
             Assert.NotNull(Harmony_DrawWorldLayers.sun);
             Assert.NotNull(Harmony_DrawWorldLayers.mesh);
@@ -172,6 +182,10 @@ namespace Tests
             Assert.Same(lander, OnboardCam.Lander);
             Draw(r => CamGirl.camgirl.OnGUI());
             Assert.Contains(Widgets.drawn, d => d.label == "NAV");
+            Rect nav = Widgets.drawn.First(d => d.label == "NAV").rect;
+            Event.current = new Event { type = EventType.MouseDown, mousePosition = new Vector2(nav.x + 132.5f, nav.center.y) };
+            CamGirl.camgirl.OnGUI();
+            Assert.False(lander.AP);
             bool at = lander.AT;
             Host.Click(r => CamGirl.camgirl.OnGUI(), "A/T");
             Assert.Equal(!at, lander.AT);
@@ -399,9 +413,24 @@ namespace Tests
             Host.Click(tab.DoWindowContents, old.LabelShort);
             Host.Click(tab.DoWindowContents, "Swap crew");
             var dialog = Find.WindowStack.Windows.OfType<Dialog_PickColonist>().Single();
+            int count = ship.crewManifest.Count;
             Host.Click(dialog.DoWindowContents, "Choose");
             Assert.DoesNotContain(old, ship.crewManifest);
             Assert.Contains(other, ship.crewManifest);
+            Host.Click(dialog.DoWindowContents, "Choose");
+            Assert.Equal(count, ship.crewManifest.Count);
+        }
+
+        [Fact]
+        public void V9_ShipCrewTabKeepsWhatIsTyped()
+        {
+            Map map = Host.NewMap(3);
+            Fleet_ShipBuilding ship = LandStartShip(map);
+            Find.Selector.Select(ship);
+            var tab = (ITab_ShipCrew)System.Activator.CreateInstance(ship.def.inspectorTabs.Single(t => t == typeof(ITab_ShipCrew)));
+            tab.searchString = "Dr.";
+            Draw(r => tab.FillTab());
+            Assert.Equal("Dr.", tab.searchString);
         }
 
         [Fact]

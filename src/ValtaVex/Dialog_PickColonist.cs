@@ -51,8 +51,8 @@ namespace ValtaVex
             // Uses 25 px per row plus 100 px of padding; 10 pawns give 350 px.
             float height = (25 * list.Count()) + 100;
             Rect rect3 = new Rect(0f, 0f, 284f, height);
-            // The scroll view uses outRect while the framed section uses the narrower rect.
-            Widgets.BeginScrollView(outRect, ref this.projectListScrollPosition, rect3, true);
+            // The scroll view fills the framed list column.
+            Widgets.BeginScrollView(rect, ref this.projectListScrollPosition, rect3, true);
             Rect rect4 = rect3.ContractedBy(10f);
             GUI.BeginGroup(rect4);
             int num = 0;
@@ -101,6 +101,7 @@ namespace ValtaVex
                 // The window stays open after a choice.
                 ship.crewManifest.Remove(OldPawn);
                 ship.crewManifest.Add(newPawn);
+                OldPawn = newPawn;
             }
 
             GUI.EndGroup();

@@ -82,8 +82,8 @@ namespace ValtaVex
         }
 
         /// <summary>
-        /// The buffer is rewritten through MakeValidFileName every frame. Typed invalid characters
-        /// or a trailing dot turn into "_" immediately.
+        /// With sanitize set, the buffer is rewritten through MakeValidFileName every frame. Typed
+        /// invalid characters or a trailing dot turn into "_" immediately.
         /// </summary>
         public static bool InputField(string name, Rect rect, ref string buff, Texture2D icon = null, int max = 999, bool readOnly = false, bool forceFocus = false, bool ShowName = false, bool sanitize = false)
         {
@@ -115,7 +115,8 @@ namespace ValtaVex
             buff = GUI.TextField(r, buff, max, Text.CurTextAreaStyle);
 
            
-            buff = MakeValidFileName(buff);
+            if (sanitize)
+                buff = MakeValidFileName(buff);
 
 
             bool isFocused;

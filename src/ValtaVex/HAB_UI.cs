@@ -53,10 +53,11 @@ namespace ValtaVex
             Text.Anchor = TextAnchor.MiddleLeft;
             GUI.color = new Color(1f, 1f, 1f, 0.8f);
             var mousecell = UI.MouseCell();
-            // Returns before the font and anchor are reset, so Tiny text and middle-left anchor
-            // stay set for later drawing.
             if (!mousecell.InBounds(comp.map))
             {
+                Text.Anchor = TextAnchor.UpperLeft;
+                Text.Font = GameFont.Small;
+                GUI.color = Color.white;
                 return;
             }
 
@@ -131,6 +132,7 @@ namespace ValtaVex
 
             Text.Anchor = TextAnchor.UpperLeft;
             Text.Font = GameFont.Small;
+            GUI.color = Color.white;
         }
     }
 }

@@ -139,9 +139,8 @@ internal static class Harmony_DrawPawnList
         rect.yMin += 25f;
         rect = rect.LeftPart(0.25f);
         rect.height = 27f;
-        var allDefsListForReading = DefDatabase<SkillDef>.AllDefsListForReading;
-        // This edits the game's shared skill def list in place, so Shooting is gone for every
-        // later user of that list, not only this panel.
+        var allDefsListForReading = DefDatabase<SkillDef>.AllDefsListForReading.ToList();
+        // Shooting is left out of this panel's copy of the skill list.
         allDefsListForReading.RemoveAll(x => x == SkillDefOf.Shooting);
         // Computed once; negative means not yet set. The summary uses four columns, so a column's
         // length is the visible skill count divided by four, rounded up.

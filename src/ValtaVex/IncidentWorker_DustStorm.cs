@@ -13,7 +13,10 @@ public class IncidentWorker_DustStorm : IncidentWorker
         var dust = (WorldObject_DustStorm)WorldObjectMaker.MakeWorldObject(DefDatabase<WorldObjectDef>.GetNamed("DustStorm"));
 
         // Starts 5 to 10 tiles of travel away from the colony's tile.
-        TileFinder.TryFindPassableTileWithTraversalDistance(map.Tile, 5, 10, out var tile);
+        if (!TileFinder.TryFindPassableTileWithTraversalDistance(map.Tile, 5, 10, out var tile))
+        {
+            return false;
+        }
 
         // Tile must be set before the object is added, because PostAdd copies it as the path
         // start.

@@ -13,7 +13,10 @@ public class IncidentWorker_MajorDustStorm : IncidentWorker
         var dust = (WorldObject_DustStorm)WorldObjectMaker.MakeWorldObject(DefDatabase<WorldObjectDef>.GetNamed("DustStorm"));
 
         // Starts farther out than a minor storm, 7 to 10 tiles away.
-        TileFinder.TryFindPassableTileWithTraversalDistance(map.Tile, 7, 10, out var tile);
+        if (!TileFinder.TryFindPassableTileWithTraversalDistance(map.Tile, 7, 10, out var tile))
+        {
+            return false;
+        }
 
         dust.Tile = tile;
         dust.wandering = false;

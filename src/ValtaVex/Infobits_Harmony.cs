@@ -37,7 +37,7 @@ namespace ValtaVex
                 // The helmet is raised slightly on the y axis so it draws above the head layer.
                 a.y += 0.03125f;
                 Mesh mesh = MeshPool.humanlikeHairSetAverage.MeshAt(headFacing);
-                Material mat = GraphicsCache.helmet.MatAt(bodyFacing);
+                Material mat = GraphicsCache.helmet.MatAt(headFacing);
                 mat = __instance.graphics.flasher.GetDamagedMat(mat);
                 GenDraw.DrawMeshNowOrLater(mesh, a, quat, mat, flags.FlagSet(PawnRenderFlags.DrawNow));
                 return false;
@@ -144,7 +144,7 @@ namespace ValtaVex
                     num += 20;
                     num += 3f;
 
-                    var ses = new WidgetRow(0f, num, UIDirection.LeftThenUp, 99999f, 4f);
+                    var ses = new WidgetRow(0f, num, UIDirection.RightThenUp, 99999f, 4f);
                     RimWorld.InspectPaneFiller.DrawHealth(ses, pawn);
                     if (pawn != null)
                     {

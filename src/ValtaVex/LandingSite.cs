@@ -55,7 +55,7 @@ namespace ValtaVex
             defsList.Add(def);
             // Indexes must fit a ushort, 0 to 65535. The 65537th entry logs an error but is still
             // kept, and its index wraps to 0.
-            if (defsList.Count > 65535)
+            if (defsList.Count > 65536)
             {
                 Log.Error("Too many " + typeof(T) + "; over " + 65535);
             }

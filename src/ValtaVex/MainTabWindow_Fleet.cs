@@ -121,7 +121,7 @@ namespace ValtaVex
                     Text.Anchor = TextAnchor.MiddleCenter;
                     GUI.color = Color.yellow;
                     Text.Font = GameFont.Medium;
-                    Widgets.Label(new Rect(0f, 0f, RightMostPanel2.width, RightMostPanel2.height), "No Crew");
+                    Widgets.Label(RightMostPanel2, "No Crew");
                     Text.Anchor = TextAnchor.UpperLeft;
                     GUI.color = Color.white;
                     Text.Font = GameFont.Small;
@@ -162,7 +162,7 @@ namespace ValtaVex
                 Text.Anchor = TextAnchor.MiddleCenter;
                 GUI.color = Color.yellow;
                 Text.Font = GameFont.Medium;
-                Widgets.Label(new Rect(0f, 0f, RightMostPanel2.width, RightMostPanel2.height), "Rescue Ship");
+                Widgets.Label(RightMostPanel2, "Rescue Ship");
                 Text.Anchor = TextAnchor.UpperLeft;
                 GUI.color = Color.white;
                 Text.Font = GameFont.Small;
@@ -539,8 +539,8 @@ namespace ValtaVex
 
 
             Widgets.Label(rect2, "  " + totalMass.ToStringMass() + " " + thingManifest.thing.LabelCap + " x" + thingManifest.count);
-            // Word wrap is turned off for the tiny-font buttons and turned back on at the end. The
-            // early returns below skip that restore.
+            // Word wrap is turned off for the tiny-font buttons and turned back on at the end and
+            // before each early return below.
             Text.WordWrap = false;
             Text.Font = GameFont.Tiny;
             if (isovver)
@@ -574,14 +574,18 @@ namespace ValtaVex
                             {
                                 Messages.Message(acceptance.Reason, MessageTypeDefOf.RejectInput, true);
                                 thingManifest.count--;
+                                Text.Font = GameFont.Small;
+                                Text.WordWrap = true;
                                 return;
                             }
                             if (cargoDef.MaxPerShip > 0)
                             {
-                                if (selectedShip.cargoManifest.Where(x => x.thing == cargoDef).Sum(z => z.count) >= cargoDef.MaxPerShip)
+                                if (selectedShip.cargoManifest.Where(x => x.thing == cargoDef).Sum(z => z.count) > cargoDef.MaxPerShip)
                                 {
                                     Messages.Message("Maximum of " + cargoDef.MaxPerShip + " per flight", MessageTypeDefOf.RejectInput, true);
                                     thingManifest.count--;
+                                    Text.Font = GameFont.Small;
+                                    Text.WordWrap = true;
                                     return;
                                 }
                             }
@@ -592,6 +596,8 @@ namespace ValtaVex
                         {
                             Messages.Message("Overweight", MessageTypeDefOf.RejectInput);
                             thingManifest.count--;
+                            Text.Font = GameFont.Small;
+                            Text.WordWrap = true;
                             return;
                         }
                     }

@@ -598,6 +598,12 @@ namespace ValtaVex
 				Lander.PilotOffset += Vector3.forward;
 				Widgets.DrawHighlightSelected(rect8);
 			}
+			// Any steering input above 0.01 turns autopilot off, once every source of this call
+			// has been added.
+			if (Lander.AP && Lander.PilotOffset.magnitude > 0.01f)
+			{
+				Lander.AP = false;
+			}
 			if (Event.current.type == EventType.MouseDown && Mouse.IsOver(rect2))
 			{
 				Event.current.Use();
@@ -607,12 +613,6 @@ namespace ValtaVex
 		{
 			Text.Font = GameFont.Tiny;
 			Color col = Color.yellow * 0.9f;
-			// Any steering input above 0.01 turns autopilot off. PilotOffset was rebuilt by
-			// DoControls just before this runs, so only input from the current call counts.
-			if (Lander.AP && Lander.PilotOffset.magnitude > 0.01f)
-			{
-				Lander.AP = false;
-			}
 			Text.Anchor = TextAnchor.MiddleCenter;
 			panel.width /= 3f;
 			if (Lander.AP)

@@ -55,6 +55,8 @@ namespace ValtaVex
 
         public static LocationDef hoverDef;
 
+        private WITab[] tileTabs;
+
         public override string PageTitle => "Select Location";
 
         /// <summary>
@@ -80,7 +82,8 @@ namespace ValtaVex
         public override void PostOpen()
         {
             base.PostOpen();
-            // Here don't need all the tile stuff the world itab shows so null it out
+            // Here don't need all the tile stuff the world itab shows so null it out until the page closes
+            tileTabs = (WITab[])AccessTools.Field(typeof(WorldInspectPane), "TileTabs").GetValue(null);
             AccessTools.Field(typeof(WorldInspectPane), "TileTabs").SetValue(null, new WITab[0]);
             LessonAutoActivator.TeachOpportunity(ConceptDefOf.WorldCameraMovement, OpportunityType.Important);
             TutorSystem.Notify_Event("PageStart-SelectStartingSite");
@@ -100,6 +103,7 @@ namespace ValtaVex
         public override void PostClose()
         {
             base.PostClose();
+            AccessTools.Field(typeof(WorldInspectPane), "TileTabs").SetValue(null, tileTabs);
             // The world can already be gone when the page closes, so only reset the render mode if
             // it still exists.
             if (Find.World != null)
@@ -327,6 +331,7 @@ namespace ValtaVex
             if (!TileFinder.IsValidTileForNewSettlement(startingTile, stringBuilder))
             {
                 Messages.Message(stringBuilder.ToString(), MessageTypeDefOf.RejectInput, historical: false);
+                return false;
             }
 
             return true;

@@ -125,6 +125,9 @@ namespace ValtaVex
                         buf.Apply(false);
                         RenderTexture.active = null;
                         blitz.Add(def, AverageColorFromTexture(buf));
+                        rt.Release();
+                        Object.Destroy(rt);
+                        Object.Destroy(buf);
                         return blitz[def];
                     }
                     else

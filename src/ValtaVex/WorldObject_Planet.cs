@@ -73,6 +73,7 @@ namespace ValtaVex
             Scribe_Values.Look<float>(ref this.traveledPct, "traveledPct", 0f, false);
             Scribe_Values.Look<Vector3>(ref this.Periapsis, "Periapsis", default(Vector3), false);
             Scribe_Values.Look<Vector3>(ref this.Apoapsis, "Apoapsis", default(Vector3), false);
+            Scribe_Values.Look<Vector3>(ref this.grot, "grot", default(Vector3), false);
         }
 
         public override void Tick()

@@ -73,7 +73,7 @@ namespace ValtaVex
             base.ExposeData();
             Scribe_Values.Look(ref period, "period", 0, false);
             Scribe_Values.Look(ref traveledPct, "traveledPct", 0, false);//how far along the orbit
-            // grot is not saved, so it is rebuilt only where PostAdd runs again.
+            Scribe_Values.Look(ref grot, nameof(grot));
             Scribe_Values.Look(ref Periapsis, nameof(Periapsis));
             Scribe_Values.Look(ref Apoapsis, nameof(Apoapsis));
         }
@@ -81,15 +81,16 @@ namespace ValtaVex
         public override void Tick()
         {
             base.Tick();
-            // One orbit takes OrbitPeriod times 60000 ticks, which is one in-game day. A period of
-            // 2 moves traveledPct up by 1/120000 per tick.
+            // Half an orbit takes OrbitPeriod times 60000 ticks, which is one in-game day; a full
+            // orbit runs traveledPct from 0 to 2. A period of 2 moves traveledPct up by 1/120000
+            // per tick.
             float num = 60000f * Props.OrbitPeriod;
             this.traveledPct += 1f / num;
-            // Subtracting 1 instead of zeroing keeps the small overshoot, so no time is lost when
+            // Subtracting 2 instead of zeroing keeps the small overshoot, so no time is lost when
             // the orbit wraps.
-            if (this.traveledPct > 1f)
+            if (this.traveledPct > 2f)
             {
-                this.traveledPct -= 1f;
+                this.traveledPct -= 2f;
             }
         }
 

@@ -33,6 +33,7 @@ public class WorldObject_Ship : WorldObject
         Scribe_Values.Look(ref traveledPct, "traveledPct");
         Scribe_Values.Look(ref Start, "Start");
         Scribe_Values.Look(ref End, "End");
+        Scribe_Values.Look(ref name, "name");
     }
 
     public override void Tick()

@@ -8,6 +8,7 @@ namespace UnityEngine
     {
         public string name;
         public static implicit operator bool(Object o) => o != null;
+        public static void Destroy(Object obj) { }
     }
 
     public partial class Texture : Object { public int width = 64, height = 64; public FilterMode filterMode; public float mipMapBias; }
@@ -91,7 +92,8 @@ namespace UnityEngine
         public EventType type;
         public Vector2 mousePosition;
         public int button;
-        public void Use() => type = EventType.Used;
+        public EventType typeBeforeUse = EventType.Used;
+        public void Use() { typeBeforeUse = type; type = EventType.Used; }
     }
 
     public static partial class GUI

@@ -116,6 +116,7 @@ namespace UnityEngine
     {
         public static RenderTexture active;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public void Release() { }
     }
 
     public partial class Material
@@ -204,7 +205,7 @@ namespace UnityEngine
     public static partial class Input
     {
         public static Vector3 mousePosition => Event.current.mousePosition;
-        public static bool GetMouseButton(int button) => Event.current.type == EventType.MouseDown && Event.current.button == button;
+        public static bool GetMouseButton(int button) => (Event.current.type == EventType.MouseDown || Event.current.typeBeforeUse == EventType.MouseDown) && Event.current.button == button;
         public static bool GetMouseButtonDown(int button) => GetMouseButton(button);
     }
 
