@@ -122,12 +122,20 @@ namespace Tests
         public void H14_NoBottleFromADryNet()
         {
             Map map = Host.NewMap();
-            Tower(map, 4, 26, 1f);
+            CompWaterStorage tower = Tower(map, 4, 26, 1f);
             Host.Spawn("DBH_Basin", map, new IntVec3(3, 0, 26));
             Pawn q = Colonist(map, 24, 4);
             Start.Tick(1);
             Assert.Equal(JobCondition.Incompletable, Host.Run(q, Work("DBHStockpileWaterBottles", q)));
             Assert.Empty(map.listerThings.ThingsOfDef(DubDef.DBH_WaterBottle));
+
+            foreach (var (water, bottles) in new[] { (0.3f, 0), (0.7f, 1) })
+            {
+                Pawn p = Colonist(map, 3, 3);
+                tower.WaterStorage = water;
+                Assert.Equal(JobCondition.Incompletable, Host.Run(p, Node<JobGiver_PackDrink>(Tree).TryGiveJob(p)));
+                Assert.Equal(bottles, Bottles(p));
+            }
         }
 
         [Fact]
@@ -169,6 +177,16 @@ namespace Tests
                 p.guest.hostFactionInt = null;
                 Assert.False(has(DubDef.Bladder));
                 Assert.False(has(DubDef.DBHThirst));
+
+                var race = new ThingDef { defName = "Dog", thingClass = typeof(Pawn), category = ThingCategory.Pawn, race = new RaceProperties { Humanlike = false, intelligence = Intelligence.Animal, body = p.def.race.body } };
+                Pawn pet = PawnGenerator.GeneratePawn(new PawnKindDef { defName = "Dog", label = "dog", race = race }, Faction.OfPlayer);
+                Assert.NotNull(pet.needs.TryGetNeed(DubDef.DBHThirst));
+                Assert.False(pet.needs.ShouldHaveNeed(DubDef.Bladder));
+                s.PetsGetBladder = true;
+                Assert.True(pet.needs.ShouldHaveNeed(DubDef.Bladder));
+                pet.SetFaction(null);
+                Assert.False(pet.needs.ShouldHaveNeed(DubDef.Bladder));
+                Assert.False(pet.needs.ShouldHaveNeed(DubDef.DBHThirst));
             }
             finally
             {
@@ -177,6 +195,7 @@ namespace Tests
                 s.HygieneRace.Remove(p.def.defName);
                 s.PrisonersGetBladder = true;
                 s.GuestsGetHygiene = true;
+                s.PetsGetBladder = false;
             }
         }
 

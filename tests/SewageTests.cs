@@ -105,6 +105,11 @@ namespace Tests
             comp.sewageBuffer = 6000;
             Gizmo<Command_Toggle>(tank, "DoNotDrainTank").ProcessInput(null);
             Pawn pawn = Host.Colonist(map, At(3, 0));
+            Work("DBHEmptySewage", pawn, 30);
+            pawn.jobs.EndCurrentJob(JobCondition.InterruptForced);
+            Assert.True(comp.sewageBuffer > 5999f);
+            Assert.Equal(0, Count(map, DubDef.FecalSludge));
+            comp.sewageBuffer = 6000;
             Job job = Work("DBHEmptySewage", pawn, 100);
             Assert.Equal("DBHEmptySepticTank", job.def.defName);
             Assert.Equal(JobCondition.Succeeded, pawn.jobs.lastJobEndCondition);
@@ -114,6 +119,10 @@ namespace Tests
             var latrine = (Building_Latrine)Host.Spawn("DBH_Latrine", map, At(0, 3));
             Host.Run(pawn, Relieve(pawn));
             Assert.Equal(10f, latrine.sewage);
+            Work("DBHEmptySewage", pawn, 30);
+            pawn.jobs.EndCurrentJob(JobCondition.InterruptForced);
+            Assert.Equal(10f, latrine.sewage);
+            Assert.Equal(5999, Count(map, DubDef.FecalSludge));
             Assert.Equal("DBHEmptyLatrine", Work("DBHEmptySewage", pawn, 100).def.defName);
             Assert.Equal(0f, latrine.sewage);
             Assert.Equal(5999 + 10, Count(map, DubDef.FecalSludge));

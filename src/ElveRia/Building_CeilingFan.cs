@@ -58,6 +58,7 @@ public class Building_CeilingFan : Building
 
     public override void Tick()
     {
+        base.Tick();
         FanRotation += FanSpeed;
         if (FanRotation > 360f)
         {

@@ -63,7 +63,7 @@ namespace RenlaLix
         {
             if (DebugSettings.godMode)
             {
-                return $"{mode}_ID:{GridID} - IP:{pipeNet.IP}";
+                return $"{mode}_ID:{GridID} - IP:{pipeNet?.IP}";
             }
 
             return null;

@@ -24,6 +24,10 @@ internal class JobDriver_cleanBedpan : JobDriver
         cleanPad.defaultDuration = 600;
         cleanPad.AddFinishAction(delegate
         {
+            if (ended)
+            {
+                return;
+            }
             BedPan.Destroy();
             if (BedPan.Destroyed)
             {
@@ -32,6 +36,7 @@ internal class JobDriver_cleanBedpan : JobDriver
         });
 
         cleanPad.defaultCompleteMode = ToilCompleteMode.Delay;
+        cleanPad.FailOnDespawnedOrNull(TargetIndex.A);
         cleanPad.WithEffect(EffecterDefOf.Clean, TargetIndex.A);
         cleanPad.WithProgressBarToilDelay(TargetIndex.A);
         cleanPad.PlaySustainerOrSound(() => SoundDefOf.Interact_CleanFilth);

@@ -23,6 +23,11 @@ internal class JobDriver_emptyLatrine : JobDriver
         toil.FailOnDestroyedNullOrForbidden(TargetIndex.A);
         toil.AddFinishAction(delegate
         {
+            // A job ended early, interrupted or failed, yields no sludge.
+            if (ended)
+            {
+                return;
+            }
             // Sewage is rounded up, so any fraction yields at least one sludge item; for example
             // 2.1 gives 3.
             var tank = pawn.CurJob.GetTarget(TargetIndex.A).Thing as Building_Latrine;

@@ -31,6 +31,11 @@ internal class JobDriver_emptySepticTank : JobDriver
             { return comp.sewageBuffer > 0 ? JobCondition.Ongoing : JobCondition.Incompletable; });
         toil.AddFinishAction(delegate
         {
+            // A job ended early, interrupted or failed, yields no sludge.
+            if (ended)
+            {
+                return;
+            }
             if (comp.sewageBuffer <= 0)
             {
                 EndJobWith(JobCondition.Incompletable);

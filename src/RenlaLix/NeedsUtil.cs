@@ -69,9 +69,9 @@ namespace RenlaLix
                 {
                     return false;
                 }
-                // A pawn with no host faction that is neither prisoner nor colonist gets no need.
-                // This covers raiders and wild or unowned animals.
-                if (pawn.guest?.HostFaction == null && !pawn.IsPrisoner && !pawn.IsColonist)
+                // A pawn with no host faction that is neither prisoner, colonist nor the player's own
+                // gets no need. This covers raiders and wild or unowned animals.
+                if (pawn.guest?.HostFaction == null && !pawn.IsPrisoner && !pawn.IsColonist && pawn.Faction?.IsPlayer != true)
                 {
                     return false;
                 }
@@ -175,7 +175,7 @@ namespace RenlaLix
                 {
                     return false;
                 }
-                if (pawn.guest?.HostFaction == null && !pawn.IsPrisoner && !pawn.IsColonist)
+                if (pawn.guest?.HostFaction == null && !pawn.IsPrisoner && !pawn.IsColonist && pawn.Faction?.IsPlayer != true)
                 {
                     return false;
                 }
