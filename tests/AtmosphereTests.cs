@@ -52,6 +52,22 @@ namespace Tests
 
         static void Schedule(Pawn p, TimeAssignmentDef a) { for (int h = 0; h < 24; h++) p.timetable.SetAssignment(h, a); }
 
+        // Saves the thing and loads it back as the game would, spawned again where it stood.
+        static T Reload<T>(T thing, Map map = null) where T : Thing
+        {
+            Thing t = thing;
+            Scribe.saver.InitSaving(null, "save");
+            Scribe_Deep.Look(ref t, "thing");
+            var saved = Scribe.saver.FinalizeSaving();
+            if (map != null) t.DeSpawn();
+            Thing back = null;
+            Scribe.loader.InitLoadingFromElement(saved);
+            Scribe_Deep.Look(ref back, "thing");
+            Scribe.loader.FinalizeLoading();
+            if (map != null) GenSpawn.Spawn(back, thing.Position, map, thing.Rotation, WipeMode.Vanish, true);
+            return (T)back;
+        }
+
         [Fact]
         public void V11_UnsuitedColonistInVacuumSeeksSafeAir()
         {
@@ -94,8 +110,8 @@ namespace Tests
 
             Powered(Host.Spawn("CO2Scrubber", map, C(7, 7)));
             Powered(Host.Spawn("WRS", map, C(7, 3)));
-            Host.Spawn("DBH_SewagePipe", map, C(8, 3));
-            var recovered = Comp<RenlaLix.CompWaterStorage>(Host.Spawn("WaterTank", map, C(9, 3)));
+            Host.Spawn("DBH_WaterPipe", map, C(8, 3));
+            var recovered = Comp<RenlaLix.CompWaterStorage>(Host.Spawn("DBH_WaterTower", map, C(9, 3)));
             foreach (IntVec3 c in hab) { SetAir(map, c, 300f, 1); SetAir(map, c, 500f, 7); }
             Tick(300);
             Assert.InRange(RoomAir(map, C(6, 6), 1), 0.2f, 0.29f);
@@ -131,8 +147,8 @@ namespace Tests
         {
             Map map = Host.NewMap();
             var wrs = Powered((Building_WRS)Host.Spawn("WRS", map, C(7, 3)));
-            Host.Spawn("DBH_SewagePipe", map, C(8, 3));
-            Comp<RenlaLix.CompWaterStorage>(Host.Spawn("WaterTank", map, C(9, 3))).FillTank();
+            Host.Spawn("DBH_WaterPipe", map, C(8, 3));
+            Comp<RenlaLix.CompWaterStorage>(Host.Spawn("DBH_WaterTower", map, C(9, 3))).FillTank();
             wrs.h2oBuffer = 500f;
             Tick(60);
             Assert.True(wrs.h2oBuffer >= 500f);
@@ -166,6 +182,19 @@ namespace Tests
             Thing water = Host.Spawn("waterPipe", map, C(10, 3));
             Host.Spawn("waterValve", map, C(10, 3));
             Assert.True(water.Destroyed);
+        }
+
+        [Fact]
+        public void V13_LiquidTankSwitchesLiquidAndKeepsItThroughALoad()
+        {
+            Map map = Host.NewMap();
+            Thing tank = Host.Spawn("LiquidTank", map, C(3, 3));
+            ((Command_Action)Comp<CompLiquidTank>(tank).CompGetGizmosExtra().First()).action();
+            FloatMenu menu = Find.WindowStack.Windows.OfType<FloatMenu>().Last();
+            Assert.Equal(liquid.Molecule, menu.options.Select(x => x.Label));
+            menu.options.First(x => x.Label == "LOX").action();
+            Assert.Equal(new[] { 1 }, Comp<CompLiquidTank>(tank).compound.Keys);
+            Assert.Equal(new[] { 1 }, Comp<CompLiquidTank>(Reload(tank, map)).compound.Keys);
         }
 
         [Fact]
@@ -335,6 +364,64 @@ namespace Tests
             Find.WindowStack.Windows.OfType<FloatMenu>().Last().options.First(x => x.Label == "CO2").action();
             Assert.IsType<Dialog_SetGasWarning>(Find.WindowStack.Windows.Last());
             Assert.Equal(100f, Comp<CompStorageTank>(tank).Gas(0));
+        }
+
+        [Fact]
+        public void V14_StationTakesOneFlowRateFromPartlyFilledTanks()
+        {
+            Map map = Host.NewMap();
+            var station = Powered((Building_suitStation)Host.Spawn("SuitStation", map, C(5, 5)));
+            Tank(map, C(5, 6), 60f, 20000f);
+            Tank(map, C(4, 5), 60f, 20000f);
+            Apparel_EVAsuit suit = Suit(null);
+            station.GetDirectlyHeldThings().TryAdd(suit);
+            suit.o2 = 1000f;
+            Tick(60);
+            Assert.Equal(1100f, suit.o2);
+        }
+
+        [Fact]
+        public void V14_RefuelEndsWhenTheSuitComesOff()
+        {
+            Map map = Host.NewMap();
+            Powered(Host.Spawn("SuitStation", map, C(5, 5)));
+            Tank(map, C(5, 6), 20000f, 20000f);
+            Pawn p = Host.Colonist(map, C(8, 8));
+            Apparel_EVAsuit suit = Suit(p);
+            suit.o2 = 500f;
+            p.jobs.StartJob(Giver<JobGiver_RefuelSuit>().TryGiveJob(p));
+            p.apparel.GetDirectlyHeldThings().Remove(suit);
+            Tick(1);
+            Assert.Equal(JobCondition.Incompletable, p.jobs.lastJobEndCondition);
+        }
+
+        [Fact]
+        public void V14_StationMakesHabAreaOfItsRoomWhileAreasAreLeft()
+        {
+            Map map = Host.NewMap();
+            Room(map, 2, 2, 8, 8, 1000f);
+            var station = (Building_suitStation)Host.Spawn("SuitStation", map, C(5, 5));
+            Command_Action make = station.GetGizmos().OfType<Command_Action>().First(g => g.defaultLabel == "Make Hab Area");
+            make.action();
+            Assert.Contains(C(3, 3), station.HABarea.ActiveCells);
+            while (map.areaManager.TryMakeNewAllowed(out _)) { }
+            station.HABarea = null;
+            make.action();
+            Assert.Null(station.HABarea);
+        }
+
+        [Fact]
+        public void V14_SuitKeepsItsScrubberThroughALoadAndSparesAFactionlessWearer()
+        {
+            Map map = Host.NewMap();
+            Apparel_EVAsuit suit = Suit(null);
+            suit.co2Scrubber = 250f;
+            Assert.Equal(250f, Reload(suit).co2Scrubber);
+            Pawn wild = Host.Colonist(map, C(8, 8));
+            wild.SetFaction(null);
+            float charge = Suit(wild).Battery.StoredEnergy;
+            Tick(150);
+            Assert.Equal(charge, wild.apparel.WornApparel.OfType<Apparel_EVAsuit>().Single().Battery.StoredEnergy);
         }
 
         [Fact]

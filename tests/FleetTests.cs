@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Example;
 using RimWorld;
@@ -48,6 +49,35 @@ namespace Tests
             Assert.Equal("UI/Commands/LaunchShip", ContentFinder<Texture2D>.Get("UI/Commands/LaunchShip").name);
             Assert.Equal(4, Planets.Mars.GetFeatures.Count);
             Assert.Empty(Planets.Moon.GetFeatures);
+        }
+
+        [Fact]
+        public void V1_BundleLoaderPassesABadFileAndAMissingPlatformFolder()
+        {
+            Host.Boot();
+            string root = Path.Combine(Path.GetTempPath(), "bundles-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "Data", "Linux"));
+            File.WriteAllText(Path.Combine(root, "Data", "broken"), "no bundle");
+            File.WriteAllText(Path.Combine(root, "Data", "Linux", "linux.bundle"), "<AssetBundle />");
+            var pack = new ModContentPack(root, "test.bundles", "Bundles");
+            int before = Assets.AssetLibrary.Count;
+            RuntimePlatform platform = Application.platform;
+            try
+            {
+                Assets.AssetLoader(pack);
+                Assert.Equal(new[] { "linux.bundle" }, Assets.AssetLibrary.Skip(before).Select(b => b.name));
+                File.WriteAllText(Path.Combine(root, "Data", "shared.bundle"), "<AssetBundle />");
+                Application.platform = RuntimePlatform.OSXPlayer;
+                Assets.AssetLoader(pack);
+                Assert.Equal(new[] { "linux.bundle", "shared.bundle" }, Assets.AssetLibrary.Skip(before).Select(b => b.name));
+            }
+            finally
+            {
+                Application.platform = platform;
+                Assets.AssetLibrary.RemoveRange(before, Assets.AssetLibrary.Count - before);
+                Log.errors.RemoveAll(e => e.Contains("Failed to load AssetLibrary"));
+                Directory.Delete(root, true);
+            }
         }
 
         [Fact]

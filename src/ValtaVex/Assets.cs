@@ -20,7 +20,8 @@ namespace ValtaVex
 
         /// <summary>
         /// Loads every non-manifest file in Data/ as an asset bundle, then the files in the
-        /// subfolder for the running player platform. Nothing loads when Data/ is absent.
+        /// subfolder for the running player platform, if it exists. Nothing loads when Data/ is
+        /// absent.
         /// </summary>
         public static void AssetLoader(ModContentPack content)
         {
@@ -35,7 +36,7 @@ namespace ValtaVex
                 if (Application.platform == RuntimePlatform.OSXPlayer)
                 {
                     folder = new DirectoryInfo(Path.Combine(content.RootDir, "Data/OSX/"));
-                    var osx = folder.GetFiles("*", SearchOption.TopDirectoryOnly)
+                    var osx = (folder.Exists ? folder.GetFiles("*", SearchOption.TopDirectoryOnly) : new FileInfo[0])
                         .Where(x => !x.Name.EndsWith(".manifest"))
                         .ToArray();
                     result.AddRange(osx);
@@ -44,7 +45,7 @@ namespace ValtaVex
                 if (Application.platform == RuntimePlatform.LinuxPlayer)
                 {
                     folder = new DirectoryInfo(Path.Combine(content.RootDir, "Data/Linux/"));
-                    var linx = folder.GetFiles("*", SearchOption.TopDirectoryOnly)
+                    var linx = (folder.Exists ? folder.GetFiles("*", SearchOption.TopDirectoryOnly) : new FileInfo[0])
                         .Where(x => !x.Name.EndsWith(".manifest"))
                         .ToArray();
 
@@ -54,7 +55,7 @@ namespace ValtaVex
                 if (Application.platform == RuntimePlatform.WindowsPlayer)
                 {
                     folder = new DirectoryInfo(Path.Combine(content.RootDir, "Data/Windows/"));
-                    var windo = folder.GetFiles("*", SearchOption.TopDirectoryOnly)
+                    var windo = (folder.Exists ? folder.GetFiles("*", SearchOption.TopDirectoryOnly) : new FileInfo[0])
                         .Where(x => !x.Name.EndsWith(".manifest"))
                         .ToArray();
 

@@ -314,7 +314,7 @@ namespace ValtaVex
                 float value = Mathf.Clamp01((float)ticksSinceOpen / 60f);
                 float uvy = Mathf.Lerp(UpperClosedUV, UpperOpenUV, value);
                 float uvy2 = Mathf.Lerp(LowerClosedUV, LowerOpenUV, value);
-                DoorInsert.Draw(this.DrawPos + new Vector3(0, 0.5f, 0), default(Rot4), this);
+                DoorInsertCached.Draw(this.DrawPos + new Vector3(0, 0.5f, 0), default(Rot4), this);
                 DrawDoor(this.DrawPos + new Vector3(0, 0.52f, 0.1f), new Vector3(1f, 1f, 1.5f), UpperMat, 0, uvy);
                 DrawDoor(this.DrawPos + new Vector3(0, 0.53f, 0.25f), new Vector3(1f, 1f, 1.5f), LowerMat, 0, uvy2);
                 Airlock_Upper_Chin.Draw(this.DrawPos + new Vector3(0, 0.54f, 0), default(Rot4), this);

@@ -185,6 +185,7 @@ namespace ValtaVex
             });
             Scribe_References.Look<Area>(ref HABarea, "HABarea", false);
             Scribe_References.Look<Area>(ref EVAarea, "EVAarea", false);
+            Scribe_References.Look<Pawn>(ref assignedPawn, "assignedPawn", false);
             Scribe_Values.Look<bool>(ref autoRest, "autoRest", false, false);
             Scribe_Deep.Look<StorageSettings>(ref storageSettings, "storageSettings", new object[]
             {
@@ -366,8 +367,9 @@ namespace ValtaVex
                 {
                     SoundDefOf.Click.PlayOneShotOnCamera();
                     Area_Allowed area_Home;
-                    // Builds a new allowed area from every cell of the station's room.
-                    Map.areaManager.TryMakeNewAllowed(out area_Home);
+                    // Builds a new allowed area from every cell of the station's room; nothing is
+                    // made when the map already holds the most allowed areas.
+                    if (!Map.areaManager.TryMakeNewAllowed(out area_Home)) return;
                     foreach (IntVec3 cell in base.Position.GetRoom(Map).Cells)
                     {
                         area_Home[Map.cellIndices.CellToIndex(cell)] = true;

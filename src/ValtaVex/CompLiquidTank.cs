@@ -83,9 +83,10 @@ namespace ValtaVex
             for (int i = 0; i < this.Props.compounds.Count<string>(); i++)
             {
                 int index = Array.IndexOf(liquid.Molecule, this.Props.compounds[i]);
-                // Existing keys are skipped so a respawned tank keeps its amounts. For a duplicate
-                // name only the first entry counts.
-                if (!compound.ContainsKey(index))
+                // A tank loaded from a save keeps only its saved liquids, and existing keys are
+                // skipped so a respawned tank keeps its amounts. For a duplicate name only the first
+                // entry counts.
+                if (!respawningAfterLoad && !compound.ContainsKey(index))
                 {
                     compound.Add(index, Props.start[i]);
                     capacity.Add(index, Props.capacity[i]);

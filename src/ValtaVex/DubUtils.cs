@@ -119,7 +119,7 @@ namespace ValtaVex
         }
 
         /// <summary>
-        /// Returns false when the cell holds natural rock and true otherwise, including empty
+        /// Returns true when the cell holds natural rock and false otherwise, including empty
         /// cells.
         /// </summary>
         public static bool IsRock(this IntVec3 c, Map map)
@@ -127,8 +127,8 @@ namespace ValtaVex
             var num = map.cellIndices.CellToIndex(c);
             var building = map.edificeGrid[num];
             if (building != null && building.def.building.isNaturalRock)
-                return false;
-            return true;
+                return true;
+            return false;
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace ValtaVex
                 num++;
             }
 
-            GenPlace.TryPlaceThing(judeLawsHand, intVec, map, ThingPlaceMode.Direct);
+            if (intVec.IsValid) GenPlace.TryPlaceThing(judeLawsHand, intVec, map, ThingPlaceMode.Direct);
             return intVec;
         }
 
@@ -354,7 +354,7 @@ namespace ValtaVex
                 num++;
             }
 
-            GenPlace.TryPlaceThing(judeLawsHand, intVec, map, ThingPlaceMode.Direct);
+            if (intVec.IsValid) GenPlace.TryPlaceThing(judeLawsHand, intVec, map, ThingPlaceMode.Direct);
             return intVec;
         }
 
@@ -436,7 +436,7 @@ namespace ValtaVex
                 num++;
             }
 
-            GenPlace.TryPlaceThing(judeLawsHand, intVec, map, ThingPlaceMode.Direct);
+            if (intVec.IsValid) GenPlace.TryPlaceThing(judeLawsHand, intVec, map, ThingPlaceMode.Direct);
             return intVec;
         }
         /// <summary>

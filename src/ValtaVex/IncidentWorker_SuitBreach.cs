@@ -18,7 +18,7 @@ public class IncidentWorker_SuitBreach : IncidentWorker
         }
 
         // Pawns without an EVA suit are spared, and no letter is sent.
-        var suit = pawn.apparel.WornApparel.OfType<Apparel_EVAsuit>().FirstOrDefault();
+        var suit = pawn.apparel?.WornApparel.OfType<Apparel_EVAsuit>().FirstOrDefault();
         if (suit is null)
         {
             return false;

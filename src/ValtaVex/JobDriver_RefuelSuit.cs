@@ -37,7 +37,7 @@ namespace ValtaVex
             // Empty toil used only to carry the fail condition; it ends at once.
             yield return new Toil().FailOnDestroyedNullOrForbidden(TargetIndex.A);
 
-            yield return new Toil().FailOn(() => {
+            this.FailOn(() => {
                 LocalTargetInfo target = pawn.CurJob.GetTarget(TargetIndex.A);
 
                 if(target.Thing is ThingWithComps)
@@ -47,10 +47,10 @@ namespace ValtaVex
                     CompPowerTrader powerTrader = machine.GetComp<CompPowerTrader>();
                     CompFlickable flickTrader;
                     flickTrader = machine.GetComp<CompFlickable>();
-                    // Fails only when a flick switch exists and is off while power is on and not
-                    // broken; a station without CompPowerTrader or CompBreakdownable would throw
-                    // here once a flick comp is found.
-                    if (flickTrader != null && !flickTrader.SwitchIsOn && powerTrader.PowerOn && !breakcomp.BrokenDown)
+                    // Fails, at any point of the job, when a flick switch exists and is off, the
+                    // power is off or the station is broken; a station without CompPowerTrader or
+                    // CompBreakdownable would throw here.
+                    if (flickTrader != null && !flickTrader.SwitchIsOn || !powerTrader.PowerOn || breakcomp.BrokenDown)
                     {
                         return true;
                     }

@@ -28,15 +28,16 @@ namespace ValtaVex
         public override IEnumerable<Toil> MakeNewToils()
         {
             this.EndOnDespawnedOrNull(TargetIndex.A);
-            yield return new Toil().FailOn(() =>
+            this.FailOn(() =>
             {
                 var machine = treadmill;
                 var powerTrader = machine.GetComp<CompPowerTrader>();
                 CompFlickable flickTrader;
                 flickTrader = machine.GetComp<CompFlickable>();
-                // Fails only when a flick switch exists and is off while power is still on; a
-                // treadmill without CompPowerTrader would throw here.
-                if (flickTrader != null && !flickTrader.SwitchIsOn && powerTrader.PowerOn && !machine.IsBrokenDown())
+                // Fails, at any point of the job, when a flick switch exists and is off, the power
+                // is off or the machine is broken; a treadmill without CompPowerTrader would throw
+                // here.
+                if (flickTrader != null && !flickTrader.SwitchIsOn || !powerTrader.PowerOn || machine.IsBrokenDown())
                 {
                     return true;
                 }

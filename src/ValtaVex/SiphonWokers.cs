@@ -136,7 +136,7 @@ namespace ValtaVex
 				if (storageTank == null)
 					break;
 
-				float num1 = Mathf.Min(flowRate, bufferMax - buffer);
+				float num1 = requested - buffer;
 				// Siphon returns what was actually taken, which may be less than asked for; an
 				// empty tank then stops being picked.
 				float num2 = storageTank.siphon(gas, num1);
@@ -178,7 +178,7 @@ namespace ValtaVex
 				if (storageTank == null)
 					break;
 
-				float num1 = Mathf.Min(flowRate, bufferMax - buffer);
+				float num1 = requested - buffer;
 				float num2 = storageTank.siphon(liquid, num1);
 				buffer += num2;
 			}

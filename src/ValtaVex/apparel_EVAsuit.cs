@@ -181,7 +181,7 @@ public class Apparel_EVAsuit : Apparel
         if (this.IsHashIntervalTick(150) && Wearer != null)
         {
             // Suits worn by pawns outside the player's faction skip all upkeep, alarms included.
-            if (!Wearer.Faction.IsPlayer)
+            if (Wearer.Faction == null || !Wearer.Faction.IsPlayer)
                 return;
             // While the wearer sits in a fleet ship transporter that has oxygen, the battery does
             // not drain.

@@ -126,7 +126,7 @@ public class Building_AirOutlet : Building
             var dataStatic = FleckMaker.GetDataStatic(position, Map, FleckDefOf.AirPuff, puff);
             dataStatic.rotationRate = Rand.Range(-60f, 60f);
             dataStatic.velocityAngle = (position - (Position - Rotation.FacingCell).ToVector3Shifted()).AngleFlat() +
-                                       Rand.Range(5f, -5f);
+                                       Rand.Range(-5f, 5f);
             dataStatic.velocitySpeed = Rand.Range(0.6f, 1.75f);
             Map.flecks.CreateFleck(dataStatic);
         }

@@ -22,7 +22,7 @@ public class Building_WRS : Building
         base.SpawnSetup(map, respawningAfterLoad);
         poowa = GetComp<CompPowerTrader>();
         airComp = Map.GetComponent<MapComponent_Air>();
-        waterpipe = GetComps<RenlaLix.CompPipe>().FirstOrDefault(p => p.mode == RenlaLix.PipeType.Sewage);
+        waterpipe = GetComps<RenlaLix.CompPipe>().FirstOrDefault(p => p.mode == RenlaLix.PipeType.Water);
     }
 
 

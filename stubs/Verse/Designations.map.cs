@@ -101,6 +101,7 @@ namespace Verse
         public T Get<T>() where T : Area => areas.OfType<T>().FirstOrDefault();
         public bool TryMakeNewAllowed(out Area_Allowed newArea)
         {
+            if (areas.OfType<Area_Allowed>().Count() >= 10) { newArea = null; return false; }
             newArea = new Area_Allowed(this);
             areas.Add(newArea);
             return true;
