@@ -52,22 +52,6 @@ namespace Tests
 
         static void Schedule(Pawn p, TimeAssignmentDef a) { for (int h = 0; h < 24; h++) p.timetable.SetAssignment(h, a); }
 
-        // Saves the thing and loads it back as the game would, spawned again where it stood.
-        static T Reload<T>(T thing, Map map = null) where T : Thing
-        {
-            Thing t = thing;
-            Scribe.saver.InitSaving(null, "save");
-            Scribe_Deep.Look(ref t, "thing");
-            var saved = Scribe.saver.FinalizeSaving();
-            if (map != null) t.DeSpawn();
-            Thing back = null;
-            Scribe.loader.InitLoadingFromElement(saved);
-            Scribe_Deep.Look(ref back, "thing");
-            Scribe.loader.FinalizeLoading();
-            if (map != null) GenSpawn.Spawn(back, thing.Position, map, thing.Rotation, WipeMode.Vanish, true);
-            return (T)back;
-        }
-
         [Fact]
         public void V11_UnsuitedColonistInVacuumSeeksSafeAir()
         {
@@ -149,7 +133,7 @@ namespace Tests
             Assert.True(Comp<CompStorageTank>(co2).Gas(1) > 0f);
 
             Thing o2 = Tank(map, C(20, 6));
-            var water = Comp<RenlaLix.CompWaterStorage>(Host.Spawn("WaterTank", map, C(21, 7)));
+            var water = Comp<RenlaLix.CompWaterStorage>(Host.Spawn("DBH_WaterTower", map, C(21, 7)));
             water.WaterStorage = 10f;
             var ogs = Powered((Building_OGS)Host.Spawn("OGS", map, C(21, 6)));
             Tick(120);
@@ -210,7 +194,10 @@ namespace Tests
             Assert.Equal(liquid.Molecule, menu.options.Select(x => x.Label));
             menu.options.First(x => x.Label == "LOX").action();
             Assert.Equal(new[] { 1 }, Comp<CompLiquidTank>(tank).compound.Keys);
-            Assert.Equal(new[] { 1 }, Comp<CompLiquidTank>(Reload(tank, map)).compound.Keys);
+            Thing back = Host.Reload(tank);
+            tank.DeSpawn();
+            GenSpawn.Spawn(back, tank.Position, map, tank.Rotation, WipeMode.Vanish, true);
+            Assert.Equal(new[] { 1 }, Comp<CompLiquidTank>(back).compound.Keys);
         }
 
         [Fact]
@@ -432,7 +419,7 @@ namespace Tests
             Map map = Host.NewMap();
             Apparel_EVAsuit suit = Suit(null);
             suit.co2Scrubber = 250f;
-            Assert.Equal(250f, Reload(suit).co2Scrubber);
+            Assert.Equal(250f, Host.Reload(suit).co2Scrubber);
             Pawn wild = Host.Colonist(map, C(8, 8));
             wild.SetFaction(null);
             float charge = Suit(wild).Battery.StoredEnergy;

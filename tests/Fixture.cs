@@ -52,6 +52,13 @@ namespace Tests
             return p.jobs.curJob == job ? JobCondition.Ongoing : p.jobs.lastJobEndCondition;
         }
 
+        // An animal of a plain race made here (the program's defs hold none), of the faction given.
+        public static Pawn Animal(RimWorld.Faction faction = null)
+        {
+            var race = new ThingDef { defName = "Animal", label = "animal", thingClass = typeof(Pawn), category = ThingCategory.Pawn, race = new RaceProperties { Humanlike = false, intelligence = Intelligence.Animal, body = RimWorld.BodyDefOf.Human } };
+            return PawnGenerator.GeneratePawn(new PawnKindDef { defName = "Animal", label = "animal", race = race }, faction);
+        }
+
         // Saves the object as a save game holds it, then loads it back as a new object.
         public static T Reload<T>(T saved) where T : class, IExposable
         {

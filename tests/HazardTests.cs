@@ -170,8 +170,7 @@ namespace Tests
             Map map = Host.NewMap(2);
             Assert.Empty(map.mapPawns.AllPawns);
             Assert.False(Fire("Accidents", map));
-            var rat = new ThingDef { defName = "Rat", label = "rat", thingClass = typeof(Pawn), category = ThingCategory.Pawn, race = new RaceProperties { Humanlike = false, body = new BodyDef { defName = "QuadrupedAnimal" } } };
-            GenSpawn.Spawn(PawnGenerator.GeneratePawn(new PawnKindDef { defName = "Rat", label = "rat", race = rat }), new IntVec3(12, 0, 12), map);
+            GenSpawn.Spawn(Host.Animal(), new IntVec3(12, 0, 12), map);
             Assert.False(Fire("SuitBreach", map));
             Host.Colonist(map, new IntVec3(10, 0, 10));
             Assert.False(Fire("SuitBreach", map));

@@ -178,8 +178,7 @@ namespace Tests
                 Assert.False(has(DubDef.Bladder));
                 Assert.False(has(DubDef.DBHThirst));
 
-                var race = new ThingDef { defName = "Dog", thingClass = typeof(Pawn), category = ThingCategory.Pawn, race = new RaceProperties { Humanlike = false, intelligence = Intelligence.Animal, body = p.def.race.body } };
-                Pawn pet = PawnGenerator.GeneratePawn(new PawnKindDef { defName = "Dog", label = "dog", race = race }, Faction.OfPlayer);
+                Pawn pet = Host.Animal(Faction.OfPlayer);
                 Assert.NotNull(pet.needs.TryGetNeed(DubDef.DBHThirst));
                 Assert.False(pet.needs.ShouldHaveNeed(DubDef.Bladder));
                 s.PetsGetBladder = true;

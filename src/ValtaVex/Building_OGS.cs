@@ -18,7 +18,7 @@ namespace ValtaVex
         public CompPipe gasPipe;
 
         /// <summary>
-        /// Comps are cached once on spawn. waterpipe is the RenlaLix sewage-mode pipe and
+        /// Comps are cached once on spawn. waterpipe is the RenlaLix water-mode pipe and
         /// gasPipe is the gas-mode pipe.
         /// </summary>
         public override void SpawnSetup(Map map, bool respawningAfterLoad)
@@ -27,7 +27,7 @@ namespace ValtaVex
             this.poowa = base.GetComp<CompPowerTrader>();
             this.airComp = base.Map.GetComponent<MapComponent_Air>();
             this.pipeComp = base.Map.GetComponent<MapComponent_PipeGrid>();
-            this.waterpipe = this.GetComps<RenlaLix.CompPipe>().FirstOrDefault((RenlaLix.CompPipe p) => p.mode == RenlaLix.PipeType.Sewage);
+            this.waterpipe = this.GetComps<RenlaLix.CompPipe>().FirstOrDefault((RenlaLix.CompPipe p) => p.mode == RenlaLix.PipeType.Water);
             this.gasPipe = this.GetComps<CompPipe>().FirstOrDefault((CompPipe p) => p.mode == PipeType.Gas);
         }
 
