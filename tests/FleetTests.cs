@@ -142,7 +142,7 @@ namespace Tests
             Assert.NotEqual(before, moons[0].DrawPos);
             WorldObject_Sat phobos = moons.Single(m => m.def.defName == "Phobos");
             before = phobos.DrawPos;
-            for (int i = 0; i < 60000 * 0.32f; i++) phobos.Tick();
+            for (int i = 0; i < 60000 * phobos.Props.OrbitPeriod; i++) phobos.Tick();
             Assert.True((phobos.DrawPos - before).magnitude > phobos.Periapsis.magnitude);
             Assert.Equal(phobos.DrawPos, Host.Reload(phobos).DrawPos);
             Find.World.renderer.DrawWorldLayers();
